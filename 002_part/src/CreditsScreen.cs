@@ -24,6 +24,9 @@ public class CreditsScreen : MonoBehaviour
 	{
 		navBar.label.text = "CREDITS";
 		navBar.backButton.OnClick = OnBackClick;
+		obvariaButton.OnClick = OnObvariaClick;
+		zenrodorButton.OnClick = OnZenrodorClick;
+		jalmenexButton.OnClick = OnJalmenexClick;
 
 		logoSide.color = Theme.current.topWordColor;
 		logoWords.color = Theme.current.leftWordColor;

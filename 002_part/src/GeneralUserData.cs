@@ -2,6 +2,18 @@ using UnityEngine;
 
 public class GeneralUserData : ManageableData
 {
+	/// <summary>
+	/// Values of bgState: Off hides the background, Animated scrolls it, Static shows it paused.
+	/// Last is the highest, where the options cycle wraps.
+	/// </summary>
+	public enum bgStates
+	{
+		Off = 0,
+		Animated = 1,
+		Static = 2,
+		Last = Static
+	}
+	
 	public bool isSaved = false;
 	
 	public string userThemeSlug;

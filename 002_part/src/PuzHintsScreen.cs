@@ -36,6 +36,7 @@ public class PuzHintsScreen : MonoBehaviour
 
 		navBar.label.text = puzzleData.wordLeft + " " + puzzleData.wordTop;
 		navBar.backButton.OnClick = OnBackClick;
+		hintButton.OnClick = OnShowHintClick;
 
 		hintButton.color = Theme.current.returnButtonColor;
 		titleLabel.color = Theme.current.textColorStrong;

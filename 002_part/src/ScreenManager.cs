@@ -114,7 +114,7 @@ public class ScreenManager : MonoBehaviour
 	// 1 = forward
 	// -1 = backward
 	
-	public void ShowMainMenuScreen(int dir)
+	public void ShowMainMenuScreen(int dir = -1)
 	{
 		this.ShowScreen(this.mainMenuScreenPrefab.gameObject, dir);
 	}
@@ -139,7 +139,7 @@ public class ScreenManager : MonoBehaviour
 		screen.Init(pack);
 	}
 	
-	public void ShowSlideScreen(int dir)
+	public void ShowSlideScreen(int dir = 1)
 	{
 		// Set on the prefab before instantiating, so the copy inherits the mode.
 		slideScreenPrefab.gameMode = SlideGameMode.Pips;
@@ -153,7 +153,7 @@ public class ScreenManager : MonoBehaviour
 		screen.Init();
 	}
 	
-	public void ShowPuzzleScreen(PuzzleData puzzleData, int dir)
+	public void ShowPuzzleScreen(PuzzleData puzzleData, int dir = 1)
 	{
 		var sobj = this.ShowScreen(this.puzScreenPrefab.gameObject, dir);
 		var screen = sobj.GetComponent<PuzScreen>();
@@ -174,17 +174,17 @@ public class ScreenManager : MonoBehaviour
 		screen.Init(puzzleData);
 	}
 	
-	public void ShowCredits(int dir)
+	public void ShowCredits(int dir = 1)
 	{
 		this.ShowScreen(this.creditsScreenPrefab.gameObject, dir);
 	}
 	
-	public void ShowReadMe(int dir)
+	public void ShowReadMe(int dir = 1)
 	{
 		this.ShowScreen(this.readMeScreenPrefab.gameObject, dir);
 	}
 	
-	public void ShowCollectionSelect(int dir)
+	public void ShowCollectionSelect(int dir = 1)
 	{
 		var sobj = this.ShowScreen(this.collectionSelectScreenPrefab.gameObject, dir);
 		var screen = sobj.GetComponent<PuzCollectionSelectScreen>();

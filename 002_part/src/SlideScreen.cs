@@ -149,6 +149,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         this.navBar.optionsButton.OnClick = this.OnOptionsClick;
 
         this.hintButton.OnClick = this.OnHintClick;
+        this.endGameButton.OnClick = this.OnEndGameClick;
         this.hintButtonLabel.color = Theme.current.textColorMedium;
 
         this.endGameButton.color = Theme.current.returnButtonColor;

@@ -42,7 +42,7 @@ public class TutorialPane : MonoBehaviour
 	/// If a hint is already visible, it slides out first, and the new text is set only while the
 	/// pane is hidden.
 	/// </summary>
-	public void Show(string tutorialText, float delay, System.Action onShowComplete, System.Action onTap)
+	public void Show(string tutorialText, float delay, System.Action onShowComplete = null, System.Action onTap = null)
 	{
 		this.contents.DOKill();
 
@@ -97,7 +97,7 @@ public class TutorialPane : MonoBehaviour
 		label.text = tutorialText;
 	}
 
-	public void Hide(System.Action onHideComplete)
+	public void Hide(System.Action onHideComplete = null)
 	{
 		if (this.isVisible)
 		{

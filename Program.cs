@@ -28,8 +28,19 @@ public static class Program
 	/// <summary>Builds the scene, then plays the commands read from input until they end or quit.</summary>
 	public static void Run(TextReader input, TextWriter output)
 	{
+		var console = Console.Out;
+		Console.SetOut(output);
+		try {
+			Play(input, output);
+		} finally {
+			Console.SetOut(console);
+		}
+	}
+
+	static void Play(TextReader input, TextWriter output)
+	{
 		BuildScene();
-		Frames(60);
+		Settle();
 		string line;
 		while (!Engine.QuitRequested && (line = input.ReadLine()) != null) {
 			var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -74,12 +85,14 @@ public static class Program
 				output.WriteLine("commands: screen, click N|name, key KeyCode, drag dx dy, wait seconds, quit");
 				return;
 		}
-		Frames(60);
+		Settle();
 	}
 
-	static void Frames(int count)
+	/// <summary>A second of frames, then on while tweens play (ten seconds at most); one still
+	/// waiting out a long delay, such as a warning's fade, is left for later.</summary>
+	static void Settle()
 	{
-		for (int i = 0; i < count && !Engine.QuitRequested; i++) Engine.Frame();
+		for (int i = 0; i < 600 && !Engine.QuitRequested && (i < 60 || DG.Tweening.DOTween.TotalPlayingTweens() > 0); i++) Engine.Frame();
 	}
 
 	/// <summary>By the number the screen listing gives it, else by name or by its text.</summary>
@@ -161,8 +174,11 @@ public static class Program
 		} else if (!insideClickable) {
 			var text = go.GetComponent<TMP_Text>();
 			if (text != null && text.text.Length > 0 && !clickables.Any(c => LabelText(c) == text)) sb.AppendLine(Plain(text.text));
+			// The reward icons: trinkets, trophies, suns and locks.
 			var image = go.GetComponent<Image>();
 			if (image != null && image.sprite != null && image.sprite.name.StartsWith("trinket")) sb.AppendLine("(" + image.sprite.name + ")");
+			if (image != null && (go.name == "trophy" || go.name == "sun")) sb.AppendLine("(" + go.name + ")");
+			if (go.GetComponent<PuzLock>() != null) sb.AppendLine("(locked)");
 		}
 		foreach (Transform child in t) Describe(child, sb, insideClickable);
 	}

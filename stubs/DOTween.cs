@@ -7,6 +7,7 @@
 // OnComplete.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -158,6 +159,12 @@ namespace DG.Tweening
 				}
 			}
 			return count;
+		}
+
+		/// <summary>How many tweens are playing: past their delay and not yet at their end.</summary>
+		public static int TotalPlayingTweens()
+		{
+			return activeTweens.Count(t => !t.killed && t.started);
 		}
 
 		/// <summary>

@@ -338,7 +338,10 @@ namespace StandIn
 
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
-			for (var t = type; t != null && t != typeof(object); t = t.BaseType) {
+			// Base classes first, as the engine lays out a component's fields.
+			var chain = new List<Type>();
+			for (var t = type; t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
+			foreach (var t in chain) {
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsNotSerialized || f.IsInitOnly) continue;
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;

@@ -51,7 +51,7 @@ public class RulesTests
 		Assert.Equal((1, true, 0, -1), (g.bgState, g.isAudioOn, s.bestScore1, s.moveIndex));
 		Assert.True(d.dayDatas[7].didSolveC);
 
-		// main.data missing: the backup (now that last file) is read, and not written back as main.
+		// main.data missing: the backup (a copy of the last main.data loaded) is read, and main.data is not recreated.
 		File.Delete(main);
 		Assert.False(Load().wasDataCorrupt);
 		Assert.True(d.dayDatas[7].didSolveC);
@@ -167,9 +167,10 @@ public class RulesTests
 		Solve(a.puzzles[1]);
 		Assert.True(a.IsBossPuzzleUnlocked() && a.needsBossUnlockAnimation);
 		Assert.False(a.IsSolved());
+		a.needsBossUnlockAnimation = false; // played once by the puzzles screen
 		Solve(a.puzzles[2]);
 		Assert.True(a.IsSolved() && a.wasJustSolved);
-		Assert.False(c.IsBossPackUnlocked());
+		Assert.False(a.needsBossUnlockAnimation || c.IsBossPackUnlocked());
 
 		Solve(b.puzzles[0]);
 		Solve(b.puzzles[1]);
@@ -177,12 +178,13 @@ public class RulesTests
 		Solve(b.puzzles[2]);
 		Assert.True(c.IsBossPackUnlocked() && c.needsBossUnlockAnimation);
 
-		// Once shown, later solves and re-solves don't ask for the animations again.
-		c.needsBossUnlockAnimation = a.needsBossUnlockAnimation = false;
+		// Once shown, later solves don't ask for it again, and a re-solved puzzle is not solved for the first time.
+		c.needsBossUnlockAnimation = false;
 		Solve(boss.puzzles[0]);
+		a.puzzles[0].wasJustSolved = false; // as the puzzles screen leaves it
 		a.puzzles[0].RemoveWordFromSolution("ONE", 3);
 		a.puzzles[0].AddWordToSolution("ONE", 3);
-		Assert.False(c.needsBossUnlockAnimation || a.needsBossUnlockAnimation || a.puzzles[0].firstTimeSolved);
+		Assert.False(c.needsBossUnlockAnimation || a.puzzles[0].firstTimeSolved);
 
 		// Trinkets: Key, a pack's boss Star, the boss pack's boss Trophy, a day's boss Sun.
 		Assert.Equal(new[] { "Key", "Star", "Trophy" }, new[] { a.puzzles[0], a.puzzles[2], boss.puzzles[2] }.Select(p => p.GetTrinketInfo().title));

@@ -189,8 +189,7 @@ public static class CommonUtils {
 			subDigitIdentifier = "h";
 			val = val / (24 * 3600); //Days
 			digitIdentifier = "d";
-		}
-		if (val > 3600) {
+		} else if (val > 3600) {
 			subval = (val % 3600) / 60; //Minutes
 			subDigitIdentifier = "m";
 			val = val / 3600; //Hours
@@ -252,7 +251,7 @@ public static class CommonUtils {
 		} else if (theInt == 14) {
 			return "fourteen";
 		} else if (theInt == 15) {
-			return "fiften";
+			return "fifteen";
 		} else if (theInt == 16) {
 			return "sixteen";
 		} else if (theInt == 17) {

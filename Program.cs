@@ -68,7 +68,7 @@ public static class Program
 				Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
 			case "drag":
-				var handler = core.screenManager.currentScreen.GetComponentsInChildren<IDragHandler>().First();
+				var handler = core.screenManager.currentScreen.transform.GetComponentsInChildren<IDragHandler>().First();
 				Engine.Drag(((Component)handler).gameObject, float.Parse(words[1]), float.Parse(words[2]));
 				break;
 			case "wait":
@@ -140,7 +140,7 @@ public static class Program
 	/// <summary>The text on the object, else the text beside it.</summary>
 	static TMP_Text LabelText(GameObject go)
 	{
-		var own = go.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.text.Length > 0);
+		var own = go.transform.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.text.Length > 0);
 		if (own != null) return own;
 		var parent = go.transform.parent;
 		return parent == null ? null : parent.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.text.Length > 0 && t.transform.parent == parent);

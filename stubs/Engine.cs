@@ -39,7 +39,6 @@ namespace StandIn
 			quitRequested = false;
 			Time.time = 0;
 			Time.deltaTime = 0;
-			Time.frameCount = 0;
 			Input.down.Clear();
 			DG.Tweening.DOTween.KillAll();
 		}
@@ -59,18 +58,18 @@ namespace StandIn
 			if (methods.TryGetValue((type, name), out var m)) return m;
 			for (var t = type; t != null && m == null; t = t.BaseType) {
 				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(x => x.Name == name && (x.GetParameters().Length == 0 || name == "OnApplicationPause"));
+					.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 0);
 			}
 			methods[(type, name)] = m;
 			return m;
 		}
 
-		internal static void Call(Component c, string name, params object[] args)
+		internal static void Call(Component c, string name)
 		{
 			var m = Find(c.GetType(), name);
 			if (m == null) return;
 			try {
-				m.Invoke(c, m.GetParameters().Length == 0 ? null : args);
+				m.Invoke(c, null);
 			} catch (TargetInvocationException e) {
 				// As the engine does: the error is logged and the frame goes on.
 				Debug.LogError(name + " of " + c.GetType().Name + ": " + e.InnerException);
@@ -191,7 +190,6 @@ namespace StandIn
 		{
 			Time.deltaTime = FRAME_TIME;
 			Time.time += FRAME_TIME;
-			Time.frameCount++;
 
 			foreach (var b in Behaviours()) {
 				if (!b.destroyed && b.isActiveAndEnabled && awoken.Contains(b) && started.Add(b)) Call(b, "Start");
@@ -224,7 +222,7 @@ namespace StandIn
 		/// <summary>Presses a key for the next frame.</summary>
 		public static void PressKey(KeyCode key) { Input.down.Add(key); }
 
-		/// <summary>Quits the way the player does: OnApplicationPause(true)... no: OnApplicationQuit to every behaviour.</summary>
+		/// <summary>Quits the way the player does: OnApplicationQuit to every awake behaviour.</summary>
 		public static void Quit()
 		{
 			foreach (var b in Behaviours()) {

@@ -39,12 +39,6 @@ namespace UnityEngine
 			StandIn.Engine.QueueDestroy(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (obj is null || obj.destroyed) return;
-			StandIn.Engine.DestroyNow(obj);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object { return (T)StandIn.Cloner.Clone(original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)StandIn.Cloner.Clone(original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)StandIn.Cloner.Clone(original, parent); }
@@ -53,8 +47,6 @@ namespace UnityEngine
 		{
 			return StandIn.Engine.LiveComponents().Where(c => c.gameObject.activeInHierarchy).OfType<T>().ToArray();
 		}
-
-		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 	}
@@ -111,9 +103,6 @@ namespace UnityEngine
 		}
 
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>() { return _transform.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _transform.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return _transform.GetComponentInParent<T>(); }
 	}
 
 	public class Component : Object
@@ -136,8 +125,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-
-		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -164,10 +151,6 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-		public Transform root { get { return _parent == null ? this : _parent.root; } }
-		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 		public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 
 		public void SetAsLastSibling()
@@ -175,13 +158,6 @@ namespace UnityEngine
 			if (_parent == null) return;
 			_parent._children.Remove(this);
 			_parent._children.Add(this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			if (_parent == null) return;
-			_parent._children.Remove(this);
-			_parent._children.Insert(0, this);
 		}
 
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
@@ -279,15 +255,8 @@ namespace UnityEngine
 
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-
-		public Vector2 anchoredPosition {
-			get { return new Vector2(localPosition.x, localPosition.y); }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
@@ -358,17 +327,6 @@ namespace UnityEngine
 			foreach (var co in coroutines) co.done = true;
 			coroutines.Clear();
 		}
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(InvokeLater(methodName, time));
-		}
-
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			StandIn.Engine.Call(this, methodName);
-		}
 	}
 
 	public class ScriptableObject : Object
@@ -381,23 +339,19 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static int frameCount { get; internal set; }
 		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 	}
 
-	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, M = 109, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftAlt = 308, RightAlt = 307 }
+	public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97, D = 100, M = 109, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
 	public static class Input
 	{
 		internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 	}
 
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, LinuxPlayer = 13 }
 
 	public static class Application
 	{
@@ -464,7 +418,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture = new Texture2D();
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 	}
@@ -515,7 +468,7 @@ namespace UnityEngine
 		public int pixelHeight { get { return Screen.height; } }
 	}
 
-	public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
+	public enum TransparencySortMode { Default, Perspective, Orthographic }
 
 	public class CanvasRenderer : Component { }
 

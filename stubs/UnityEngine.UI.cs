@@ -71,7 +71,6 @@ namespace UnityEngine.UI
 		public Vector3 position;
 		public Color32 color;
 		public Vector4 uv0;
-		public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
 	}
 
 	/// <summary>Collects the vertices a graphic makes; nothing draws them.</summary>
@@ -107,7 +106,6 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
 		public virtual void SetVerticesDirty() { }
-		public virtual void SetAllDirty() { }
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
 
 		protected virtual void OnPopulateMesh(VertexHelper vh)
@@ -129,7 +127,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] Sprite m_Sprite;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public override Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
 	}
 
 	public class ScrollRect : UIBehaviour

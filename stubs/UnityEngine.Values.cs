@@ -7,6 +7,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -334,57 +335,22 @@ namespace UnityEngine
 	[Serializable]
 	public struct Rect
 	{
-		float m_XMin;
-		float m_YMin;
-		float m_Width;
-		float m_Height;
-
 		public Rect(float x, float y, float width, float height)
 		{
-			m_XMin = x;
-			m_YMin = y;
-			m_Width = width;
-			m_Height = height;
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
 		}
 
-		public float x { get { return m_XMin; } set { m_XMin = value; } }
-		public float y { get { return m_YMin; } set { m_YMin = value; } }
-		public float width { get { return m_Width; } set { m_Width = value; } }
-		public float height { get { return m_Height; } set { m_Height = value; } }
-
-		/// <summary>Setting it moves the minimum edge and keeps xMax.</summary>
-		public float xMin { get { return m_XMin; } set { float oldMax = xMax; m_XMin = value; m_Width = oldMax - m_XMin; } }
-		/// <summary>Setting it moves the minimum edge and keeps yMax.</summary>
-		public float yMin { get { return m_YMin; } set { float oldMax = yMax; m_YMin = value; m_Height = oldMax - m_YMin; } }
-		public float xMax { get { return m_XMin + m_Width; } set { m_Width = value - m_XMin; } }
-		public float yMax { get { return m_YMin + m_Height; } set { m_Height = value - m_YMin; } }
-
-		public Vector2 center
-		{
-			get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); }
-			set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(m_Width, m_Height); }
-			set { m_Width = value.x; m_Height = value.y; }
-		}
-
-		/// <summary>
-		/// True when the point lies inside: min edges inclusive, max edges exclusive. A rect with a
-		/// negative size contains nothing.
-		/// </summary>
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})",
-				m_XMin, m_YMin, m_Width, m_Height);
-		}
+		public float x { get; set; }
+		public float y { get; set; }
+		public float width { get; set; }
+		public float height { get; set; }
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
+		public float xMax { get { return x + width; } }
+		public float yMax { get { return y + height; } }
 	}
 
 	// ------------------------------------------------------------------------------------------
@@ -487,53 +453,9 @@ namespace UnityEngine
 	// Random
 	// ------------------------------------------------------------------------------------------
 
-	/// <summary>
-	/// Unity's global random generator: seeded differently each run, shared by every caller.
-	/// </summary>
+	/// <summary>Unity's global random generator; the scripts only name it (a using alias).</summary>
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random();
-		static readonly object gate = new object();
-
-		/// <summary>A float in [0, 1], both ends included.</summary>
-		public static float value
-		{
-			get
-			{
-				lock (gate)
-				{
-					// Next() is in [0, int.MaxValue - 1], so this reaches 1 exactly.
-					return (float)(rng.Next() / (double)(int.MaxValue - 1));
-				}
-			}
-		}
-
-		/// <summary>A float in [min, max], both ends included.</summary>
-		public static float Range(float min, float max)
-		{
-			return min + (max - min) * value;
-		}
-
-		/// <summary>
-		/// An int in [min, max): max excluded; equal bounds give min; reversed bounds are swapped.
-		/// </summary>
-		public static int Range(int min, int max)
-		{
-			if (min == max)
-			{
-				return min;
-			}
-			if (min > max)
-			{
-				int t = min;
-				min = max;
-				max = t;
-			}
-			lock (gate)
-			{
-				return rng.Next(min, max);
-			}
-		}
 	}
 
 	// ------------------------------------------------------------------------------------------
@@ -622,11 +544,6 @@ namespace UnityEngine
 			TypeNameHandling = TypeNameHandling.None,
 		};
 
-		public static string ToJson(object obj)
-		{
-			return ToJson(obj, false);
-		}
-
 		/// <summary>Pretty output puts each field on its own line, indented by four spaces.</summary>
 		public static string ToJson(object obj, bool prettyPrint)
 		{
@@ -652,23 +569,6 @@ namespace UnityEngine
 				serializer.Serialize(writer, obj, obj.GetType());
 			}
 			return sw.ToString();
-		}
-
-		/// <summary>A new T filled from the JSON; null or empty JSON gives default(T).</summary>
-		public static T FromJson<T>(string json)
-		{
-			if (string.IsNullOrEmpty(json))
-			{
-				return default(T);
-			}
-			try
-			{
-				return JsonConvert.DeserializeObject<T>(json, settings);
-			}
-			catch (JsonException e)
-			{
-				throw new ArgumentException("JSON parse error: " + e.Message, e);
-			}
 		}
 
 		/// <summary>
@@ -839,204 +739,61 @@ namespace UnityEngine
 	// AnimationCurve
 	// ------------------------------------------------------------------------------------------
 
-	/// <summary>One key of an AnimationCurve: its time, value and the slopes either side of it.</summary>
+	/// <summary>One key of an AnimationCurve: its time and value.</summary>
 	[Serializable]
 	public struct Keyframe
 	{
 		public float time;
 		public float value;
-		public float inTangent;
-		public float outTangent;
 
-		/// <summary>Both tangents 0.</summary>
 		public Keyframe(float time, float value)
 		{
 			this.time = time;
 			this.value = value;
-			this.inTangent = 0f;
-			this.outTangent = 0f;
-		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
 		}
 	}
 
-	/// <summary>
-	/// Keys sorted by time; between two keys the value follows a cubic Hermite spline set by the
-	/// keys' values and tangents. Before the first key and after the last the end values hold.
-	/// </summary>
+	/// <summary>Keys sorted by time. Nothing evaluates a curve: the scripts only pin its end keys.</summary>
 	[Serializable]
 	public class AnimationCurve
 	{
 		List<Keyframe> m_Keys = new List<Keyframe>();
 
-		public AnimationCurve()
-		{
-		}
+		/// <summary>A copy of the keys.</summary>
+		public Keyframe[] keys { get { return m_Keys.ToArray(); } }
 
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
-		/// <summary>A copy of the keys; assigning replaces them all (sorted by time).</summary>
-		public Keyframe[] keys
-		{
-			get { return m_Keys.ToArray(); }
-			set
-			{
-				m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
-				// Stable sort, so keys given in order stay in order.
-				var indexed = new List<KeyValuePair<int, Keyframe>>();
-				for (int i = 0; i < m_Keys.Count; i++)
-				{
-					indexed.Add(new KeyValuePair<int, Keyframe>(i, m_Keys[i]));
-				}
-				indexed.Sort((a, b) =>
-				{
-					int c = a.Value.time.CompareTo(b.Value.time);
-					return c != 0 ? c : a.Key.CompareTo(b.Key);
-				});
-				m_Keys.Clear();
-				foreach (var kv in indexed)
-				{
-					m_Keys.Add(kv.Value);
-				}
-			}
-		}
-
-		/// <summary>
-		/// Adds a key with smooth tangents worked out from its neighbours and returns its index, or
-		/// -1 (nothing added) when a key already sits at that time.
-		/// </summary>
+		/// <summary>Adds a key in time order and returns its index, or -1 (nothing added) when a key
+		/// already sits at that time.</summary>
 		public int AddKey(float time, float value)
 		{
-			int index = Insert(new Keyframe(time, value));
-			if (index >= 0)
-			{
-				SmoothTangents(index);
-			}
-			return index;
+			return Insert(new Keyframe(time, value));
 		}
 
-		/// <summary>
-		/// Replaces the key at index with key and returns the replaced key's new index. If another
-		/// key already sits at key.time, the old key's time is used instead.
-		/// </summary>
+		/// <summary>Replaces the key at index and returns its new index. If another key already sits
+		/// at key.time, the old key's time is kept.</summary>
 		public int MoveKey(int index, Keyframe key)
 		{
-			if (index < 0 || index >= m_Keys.Count)
+			if (m_Keys.Where((k, i) => i != index && k.time == key.time).Any())
 			{
-				throw new ArgumentOutOfRangeException("index");
-			}
-			for (int i = 0; i < m_Keys.Count; i++)
-			{
-				if (i != index && m_Keys[i].time == key.time)
-				{
-					key.time = m_Keys[index].time;
-					break;
-				}
+				key.time = m_Keys[index].time;
 			}
 			m_Keys.RemoveAt(index);
 			return Insert(key);
 		}
 
-		public float Evaluate(float time)
-		{
-			int n = m_Keys.Count;
-			if (n == 0)
-			{
-				return 0f;
-			}
-			if (n == 1 || time <= m_Keys[0].time)
-			{
-				return m_Keys[0].value;
-			}
-			if (time >= m_Keys[n - 1].time)
-			{
-				return m_Keys[n - 1].value;
-			}
-			int k = 0;
-			while (k < n - 2 && time >= m_Keys[k + 1].time)
-			{
-				k++;
-			}
-			Keyframe k0 = m_Keys[k];
-			Keyframe k1 = m_Keys[k + 1];
-			float dt = k1.time - k0.time;
-			if (dt <= 0f)
-			{
-				return k1.value;
-			}
-			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
-			{
-				// A stepped (constant) segment holds the left key's value.
-				return k0.value;
-			}
-			float t = (time - k0.time) / dt;
-			float t2 = t * t;
-			float t3 = t2 * t;
-			float m0 = k0.outTangent * dt;
-			float m1 = k1.inTangent * dt;
-			float h00 = 2f * t3 - 3f * t2 + 1f;
-			float h10 = t3 - 2f * t2 + t;
-			float h01 = -2f * t3 + 3f * t2;
-			float h11 = t3 - t2;
-			return h00 * k0.value + h10 * m0 + h01 * k1.value + h11 * m1;
-		}
-
 		int Insert(Keyframe key)
 		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < key.time)
-			{
-				i++;
-			}
-			if (i < m_Keys.Count && m_Keys[i].time == key.time)
+			if (m_Keys.Any(k => k.time == key.time))
 			{
 				return -1;
 			}
-			m_Keys.Insert(i, key);
-			return i;
-		}
-
-		// Slope through the key: toward the only neighbour at an end, the mean of the two side
-		// slopes between neighbours; a lone key stays flat.
-		void SmoothTangents(int index)
-		{
-			int n = m_Keys.Count;
-			if (n < 2)
+			int index = m_Keys.FindIndex(k => k.time > key.time);
+			if (index < 0)
 			{
-				return;
+				index = m_Keys.Count;
 			}
-			Keyframe key = m_Keys[index];
-			float slope;
-			if (index == 0)
-			{
-				slope = Slope(key, m_Keys[1]);
-			}
-			else if (index == n - 1)
-			{
-				slope = Slope(m_Keys[index - 1], key);
-			}
-			else
-			{
-				slope = 0.5f * Slope(m_Keys[index - 1], key) + 0.5f * Slope(key, m_Keys[index + 1]);
-			}
-			key.inTangent = slope;
-			key.outTangent = slope;
-			m_Keys[index] = key;
-		}
-
-		static float Slope(Keyframe a, Keyframe b)
-		{
-			float dx = b.time - a.time;
-			return dx != 0f ? (b.value - a.value) / dx : 0f;
+			m_Keys.Insert(index, key);
+			return index;
 		}
 	}
 

@@ -223,7 +223,7 @@ public class JobTests
 		var play = new Play();
 		var first = play.Run(
 			(Action)(() => { Play.Solve(SWCore.instance.puzzleManager.allPuzzles[0]); Play.Solve(SWCore.instance.puzzleManager.allPuzzles[1]); }),
-			"click SOLVE", "click DAILY PUZZLES", "screen", "click TODAY", "screen", "wait 4", "screen");
+			"click SOLVE", "click DAILY PUZZLES", "screen", "click TODAY", "screen", "wait 8", "screen");
 		Assert.Contains("TODAY: ", first);
 		var puzzles = Play.Last(first);
 		Assert.Equal(2, puzzles.Split("buttonOverlay").Length - 1);
@@ -258,18 +258,27 @@ public class JobTests
 		Assert.Contains("GO,TO;TOO_GOT;3_12", written);
 	}
 
-	// 13. Slide: keys and drags slide the board, letters enter, a word scores, the board comes back.
+	// 13. Slide: keys and drags slide the board, letters enter, the tutorial follows, a word scores,
+	// the board comes back.
 	[Fact]
 	public void SlideGame()
 	{
 		var play = new Play();
 		SlideScreen slide = null;
 		string word = null;
-		var output = play.Run("click SLIDE", "key LeftArrow", "key W", "drag 0 -200", "wait 6",
+		int moves = 0;
+		var output = play.Run("click SLIDE", "screen", "key LeftArrow", "screen", "key W", "drag 0 -200", "wait 6",
 			(Action)(() => {
-				slide = UnityEngine.Object.FindObjectOfType<SlideScreen>();
+				slide = UnityEngine.Object.FindObjectsOfType<SlideScreen>().Single();
 				Assert.Equal(3, slide.moveCount);
+				Assert.True(slide.tutorialStep >= 1);
 				Assert.Equal(6, slide.chips.Count);
+				// The board is random: slide on until it holds a word.
+				for (int i = 0; slide.bestSolution == null && i < 10; i++) {
+					Engine.PressKey(i % 2 == 0 ? KeyCode.RightArrow : KeyCode.DownArrow);
+					for (int f = 0; f < 120; f++) Engine.Frame();
+				}
+				moves = slide.moveCount;
 				word = string.Concat(slide.bestSolution.Select(c => c.chip.letter));
 				foreach (var c in slide.bestSolution) Engine.Click(c.chip.bg.gameObject);
 			}),
@@ -277,9 +286,11 @@ public class JobTests
 		Assert.True(WordList.CheckWord(word, 4));
 		Assert.Equal(1, slide.wordCount);
 		Assert.True(slide.score > 0);
-		var before = output.Split("== ")[1];
+		Assert.Contains("Click and drag to slide", output.Split("== ")[1]);
+		Assert.DoesNotContain("Click and drag", output.Split("== ")[2]);
+		var before = output.Split("== ")[3];
 		var after = Play.Last(output);
-		Assert.Contains("MOVE COUNT: 3", after);
+		Assert.Contains("MOVE COUNT: " + moves, after);
 		Assert.Equal(Letters(before), Letters(after));
 	}
 

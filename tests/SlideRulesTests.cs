@@ -22,7 +22,7 @@ public class SlideRulesTests
 	{
 		var play = new Play();
 		play.Run("click SLIDE");
-		var slide = Object.FindObjectOfType<SlideScreen>();
+		var slide = Object.FindObjectsOfType<SlideScreen>().Single();
 		foreach (var chip in slide.chips) {
 			chip.cell.chip = null;
 			Object.Destroy(chip.gameObject);
@@ -60,7 +60,7 @@ public class SlideRulesTests
 		var saved = (Board(slide), slide.score, slide.wordCount, slide.moveCount, slide.numBonusFound);
 		SWCore.instance.dataManager.SaveDataNow();
 		play.Run("click SLIDE");
-		var restored = Object.FindObjectOfType<SlideScreen>();
+		var restored = Object.FindObjectsOfType<SlideScreen>().Single();
 		Assert.NotSame(slide, restored);
 		Assert.Equal(saved, (Board(restored), restored.score, restored.wordCount, restored.moveCount, restored.numBonusFound));
 		Assert.Equal(new[] { 2, 11, 1 }, restored.chips.OrderBy(c => c.cell.row * 4 + c.cell.col).Select(c => c.chipType == SlideChipType.Pip ? c.triBits : -1));

@@ -360,7 +360,7 @@ namespace UnityEngine
 			get {
 				var path = Environment.GetEnvironmentVariable("SW_DATA_PATH");
 				if (string.IsNullOrEmpty(path)) {
-					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "sidewords");
+					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "word-puzzle");
 				}
 				Directory.CreateDirectory(path);
 				return path;

@@ -45,8 +45,6 @@ namespace StandIn
 
 		internal static void Register(GameObject go) { objects.Add(go); }
 
-		public static IEnumerable<GameObject> LiveObjects() { return objects.Where(o => !o.destroyed).ToList(); }
-
 		internal static IEnumerable<Component> LiveComponents()
 		{
 			return objects.Where(o => !o.destroyed).SelectMany(o => o.components.Where(c => !c.destroyed)).ToList();
@@ -155,8 +153,6 @@ namespace StandIn
 		{
 			co.waitEndOfFrame = false;
 			while (!co.done) {
-				if (co.waitFor != null && !co.waitFor.done) return true;
-				co.waitFor = null;
 				if (co.stack.Count == 0) { co.done = true; break; }
 				var top = co.stack.Peek();
 				bool moved;
@@ -171,7 +167,6 @@ namespace StandIn
 				if (!moved) { co.stack.Pop(); continue; }
 				var y = top.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-				if (y is Coroutine other) { co.waitFor = other; continue; }
 				if (y is WaitForSeconds wait) { co.waitUntil = Time.time + wait.seconds; return true; }
 				if (y is WaitForEndOfFrame) { co.waitEndOfFrame = true; return true; }
 				return true;
@@ -200,7 +195,6 @@ namespace StandIn
 			foreach (var b in Behaviours()) {
 				foreach (var co in b.coroutines.ToList()) {
 					if (b.destroyed || co.done || co.waitEndOfFrame) continue;
-					if (co.waitFor != null && !co.waitFor.done) continue;
 					if (Time.time < co.waitUntil) continue;
 					Step(b, co);
 				}
@@ -246,7 +240,6 @@ namespace StandIn
 			var e = new PointerEventData(EventSystem.current);
 			e.position = go.transform.position;
 			e.pressPosition = e.position;
-			e.pointerPress = go;
 			return e;
 		}
 

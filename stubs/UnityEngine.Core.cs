@@ -47,8 +47,6 @@ namespace UnityEngine
 		{
 			return StandIn.Engine.LiveComponents().Where(c => c.gameObject.activeInHierarchy).OfType<T>().ToArray();
 		}
-
-		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 	}
 
 	public sealed class GameObject : Object
@@ -114,7 +112,6 @@ namespace UnityEngine
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 
 		public T GetComponentInParent<T>()
@@ -283,7 +280,6 @@ namespace UnityEngine
 		internal readonly IEnumerator routine;
 		internal float waitUntil;
 		internal bool waitEndOfFrame;
-		internal Coroutine waitFor;
 		internal bool done;
 		internal Coroutine(IEnumerator routine) { this.routine = routine; stack.Push(routine); }
 	}

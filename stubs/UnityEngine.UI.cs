@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
-		public GameObject pointerPress;
 	}
 
 	public interface IEventSystemHandler { }

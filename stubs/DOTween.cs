@@ -389,32 +389,33 @@ namespace DG.Tweening
 	/// <summary>Shortcut tweens on engine objects; each has the object it changes as its target.</summary>
 	public static class ShortcutExtensions
 	{
+		static Tweener Shortcut<T>(Component target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> blend)
+		{
+			var tween = new ValueTweener<T>(getter, setter, endValue, duration, blend);
+			tween.target = target;
+			return DOTween.Add(tween);
+		}
+
 		/// <summary>Moves localPosition to endValue.</summary>
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
-			var tween = new ValueTweener<Vector3>(() => target.localPosition, v => target.localPosition = v, endValue, duration, DOTween.BlendVector3);
-			tween.target = target;
-			return DOTween.Add(tween);
+			return Shortcut(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, DOTween.BlendVector3);
 		}
 
 		/// <summary>Moves localPosition.y to endValue, leaving x and z as they are.</summary>
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
 		{
-			var tween = new ValueTweener<float>(() => target.localPosition.y, y =>
+			return Shortcut(target, () => target.localPosition.y, y =>
 			{
 				var p = target.localPosition;
 				target.localPosition = new Vector3(p.x, y, p.z);
 			}, endValue, duration, DOTween.BlendFloat);
-			tween.target = target;
-			return DOTween.Add(tween);
 		}
 
 		/// <summary>Scales localScale to endValue.</summary>
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		{
-			var tween = new ValueTweener<Vector3>(() => target.localScale, v => target.localScale = v, endValue, duration, DOTween.BlendVector3);
-			tween.target = target;
-			return DOTween.Add(tween);
+			return Shortcut(target, () => target.localScale, v => target.localScale = v, endValue, duration, DOTween.BlendVector3);
 		}
 
 		/// <summary>Scales localScale uniformly to (endValue, endValue, endValue).</summary>
@@ -426,29 +427,23 @@ namespace DG.Tweening
 		/// <summary>Tweens the graphic's color (alpha included) to endValue.</summary>
 		public static Tweener DOColor(this Graphic target, Color endValue, float duration)
 		{
-			var tween = new ValueTweener<Color>(() => target.color, c => target.color = c, endValue, duration, DOTween.BlendColor);
-			tween.target = target;
-			return DOTween.Add(tween);
+			return Shortcut(target, () => target.color, c => target.color = c, endValue, duration, DOTween.BlendColor);
 		}
 
 		/// <summary>Tweens the image color's alpha to endValue, leaving r, g and b as they are.</summary>
 		public static Tweener DOFade(this Image target, float endValue, float duration)
 		{
-			var tween = new ValueTweener<float>(() => target.color.a, a =>
+			return Shortcut(target, () => target.color.a, a =>
 			{
 				var c = target.color;
 				target.color = new Color(c.r, c.g, c.b, a);
 			}, endValue, duration, DOTween.BlendFloat);
-			tween.target = target;
-			return DOTween.Add(tween);
 		}
 
 		/// <summary>Tweens the group's alpha to endValue.</summary>
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
 		{
-			var tween = new ValueTweener<float>(() => target.alpha, a => target.alpha = a, endValue, duration, DOTween.BlendFloat);
-			tween.target = target;
-			return DOTween.Add(tween);
+			return Shortcut(target, () => target.alpha, a => target.alpha = a, endValue, duration, DOTween.BlendFloat);
 		}
 
 		/// <summary>

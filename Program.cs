@@ -1,7 +1,8 @@
 // The start: does the engine's part for the game's scripts. It builds the scene they expect
 // (SWCore with its screens and prefabs), runs the stand-in's frame loop, and stands in for the
 // window with typed commands on standard input: screen, click N|name, key KeyCode, drag dx dy,
-// wait seconds, quit. Standard output shows only the screen; logs go to standard error.
+// wait seconds, quit. Standard output shows the screen and the URLs opened; logs go to standard
+// error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +80,7 @@ public static class Program
 				}
 				return;
 			case "quit":
-				Engine.Quit();
+				Application.Quit();
 				return;
 			default:
 				output.WriteLine("commands: screen, click N|name, key KeyCode, drag dx dy, wait seconds, quit");
@@ -174,9 +175,11 @@ public static class Program
 		} else if (!insideClickable) {
 			var text = go.GetComponent<TMP_Text>();
 			if (text != null && text.text.Length > 0 && !clickables.Any(c => LabelText(c) == text)) sb.AppendLine(Plain(text.text));
-			// The reward icons: trinkets, trophies, suns and locks.
+			// The reward icons: trinkets (where drawn, faded ones marked), trophies, suns and locks.
 			var image = go.GetComponent<Image>();
-			if (image != null && image.sprite != null && image.sprite.name.StartsWith("trinket")) sb.AppendLine("(" + image.sprite.name + ")");
+			if (image != null && image.sprite != null && image.sprite.name.StartsWith("trinket") && image.color.a > 0) {
+				sb.AppendLine("(" + image.sprite.name + (image.color.a < 1 ? ", faded)" : ")"));
+			}
 			if (image != null && (go.name == "trophy" || go.name == "sun")) sb.AppendLine("(" + go.name + ")");
 			if (go.GetComponent<PuzLock>() != null) sb.AppendLine("(locked)");
 		}
@@ -236,6 +239,13 @@ public static class Program
 		slide.hintButton.transform.SetParent(hintHolder.transform, false);
 		foreach (var popup in Scene.Assets.GetComponentsInChildren<OptionsPopup>(true)) {
 			popup.buttonPrefab.transform.SetParent(popup.box.transform, false);
+		}
+		// Pack keys carry the key sprite; a lock's dot holds its icon under its circle.
+		foreach (var item in Scene.Assets.GetComponentsInChildren<PuzPackItem>(true)) {
+			foreach (var key in item.keys) key.trinket.sprite = core.sprites.trinketKey;
+		}
+		foreach (var puzLock in Scene.Assets.GetComponentsInChildren<PuzLock>(true)) {
+			foreach (var dot in puzLock.trinkets) dot.trinket.transform.SetParent(dot.circle.transform, false);
 		}
 
 		root.SetActive(true);

@@ -118,6 +118,7 @@ public class JobTests
 		Assert.Contains("YOU GOT A KEY!", solved);
 		Assert.Contains("(trinketKey)", solved);
 		Assert.StartsWith("PuzzleSelectScreen", output.Split("== ")[2]);
+		Assert.Contains("WE ON\n(trinketKey)\n[4] buttonOverlay: GO TO\n(trinketKey, faded)", output.Split("== ")[2]);
 		Assert.Contains("WE,ON", play.Data("main.data"));
 
 		var restarted = play.Run("click SOLVE", "screen");
@@ -227,7 +228,7 @@ public class JobTests
 		Assert.Contains("TODAY: ", first);
 		var puzzles = Play.Last(first);
 		Assert.Equal(2, puzzles.Split("buttonOverlay").Length - 1);
-		Assert.Contains("(locked)", puzzles);
+		Assert.Contains("(locked)\n(trinketKey, faded)\n(trinketKey, faded)\n", puzzles + "\n");
 		var dayFiles = Directory.GetFiles(Path.Combine(play.dataPath, "days"), "*.data", SearchOption.AllDirectories);
 		var dayFile = Assert.Single(dayFiles);
 		var today = SWCore.instance.puzzleManager.collections.First(c => c.isDaily).packs.Last();
@@ -242,20 +243,25 @@ public class JobTests
 		Assert.Contains("DAILY PUZZLES\n(sun)\n1", Play.Last(second));
 	}
 
-	// 12. My Puzzles: .txt packs in the save folder; puzzles without a solution are solved and written back.
+	// 12. My Puzzles: .txt packs in the save folder; puzzles without a solution are solved and written
+	// back, and progress on them is saved.
 	[Fact]
 	public void MyPuzzles()
 	{
 		var play = new Play();
 		CustomPuzzleCollection.PUZZLE_DIR_PATH = null;
 		Directory.CreateDirectory(Path.Combine(play.dataPath, "mypuzzles"));
-		File.WriteAllText(Path.Combine(play.dataPath, "mypuzzles", "Mine.txt"), "WE,ON\nGO,TO;TOO_GOT;3_12\n");
-		var output = play.Run("click SOLVE", "screen", "click MY PUZZLES", "click MINE", "wait 3", "screen");
+		File.WriteAllText(Path.Combine(play.dataPath, "mypuzzles", "Mine.txt"), "RED,SUN\nGO,TO;TOO_GOT;3_12\n");
+		var output = play.Run("click SOLVE", "screen", "click MY PUZZLES", "click MINE", "wait 3", "screen",
+			(Action)(() => Play.Solve(SWCore.instance.puzzleManager.collections.Last().packs[0].puzzles[0])), "quit");
 		Assert.Contains("MY PUZZLES", output);
-		Assert.Contains("buttonOverlay: WE ON", Play.Last(output));
+		Assert.Contains("buttonOverlay: RED SUN\n(trinketKey, faded)", Play.Last(output));
 		var written = File.ReadAllText(Path.Combine(play.dataPath, "mypuzzles", "Mine.txt"));
-		Assert.Matches(@"WE,ON;\w+_\w+;\d+_\d+", written);
+		Assert.Matches(@"RED,SUN;\w+_\w+;\d+_\d+", written);
 		Assert.Contains("GO,TO;TOO_GOT;3_12", written);
+
+		var restarted = play.Run("click SOLVE", "click MY PUZZLES", "click MINE", "screen");
+		Assert.Contains("buttonOverlay: RED SUN\n(trinketKey)\n", Play.Last(restarted));
 	}
 
 	// 13. Slide: keys and drags slide the board, letters enter, the tutorial follows, a word scores,

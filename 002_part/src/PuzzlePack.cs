@@ -316,13 +316,18 @@ public class PuzzlePack {
     }
 
     /// <summary>
-    /// On success the puzzle is replaced by the solved version at the same index; "No Solution
-    /// Found" leaves the original in place.
+    /// On success the puzzle is replaced by the solved version at the same index, and in the
+    /// manager's allPuzzles and allPuzzlesBySlug; "No Solution Found" leaves the original in place.
     /// </summary>
     void OnPuzzleSolutionFinished(string puzzleString) {
         if (!puzzleString.Contains("No Solution Found")) {
             var newPuzzle = PuzzleData.CreatePuzzleDataFromString(puzzleString);
             newPuzzle.pack = this; //attach a reference back to the pack for easy access
+            var manager = SWCore.instance.puzzleManager;
+            manager.allPuzzles[manager.allPuzzles.IndexOf(puzzles[customPuzzleIndex])] = newPuzzle;
+            foreach (var slug in manager.allPuzzlesBySlug.Where(kv => kv.Value == puzzles[customPuzzleIndex]).Select(kv => kv.Key).ToList()) {
+                manager.allPuzzlesBySlug[slug] = newPuzzle;
+            }
             puzzles[customPuzzleIndex] = newPuzzle;
         }
 

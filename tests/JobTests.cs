@@ -183,6 +183,7 @@ public class JobTests
 		Assert.Contains("bg: ONE", screens[1]);
 		Assert.Contains("[open url] https://", output);
 		Assert.DoesNotContain("bg: NOW", screens[2]);
+		Assert.Single(screens[2].Split('\n'), line => line.EndsWith("bg: W")); // one set of letters after two restarts
 		Assert.DoesNotContain("OptionsPopup", screens[3]);
 		Assert.StartsWith("PuzHintsScreen", screens[4]);
 		Assert.StartsWith("PuzHelpScreen", screens[5]);
@@ -251,7 +252,7 @@ public class JobTests
 		var play = new Play();
 		CustomPuzzleCollection.PUZZLE_DIR_PATH = null;
 		Directory.CreateDirectory(Path.Combine(play.dataPath, "mypuzzles"));
-		File.WriteAllText(Path.Combine(play.dataPath, "mypuzzles", "Mine.txt"), "RED,SUN\nGO,TO;TOO_GOT;3_12\n");
+		File.WriteAllText(Path.Combine(play.dataPath, "mypuzzles", "Mine.txt"), "RED,SUN;\nGO,TO;TOO_GOT;3_12\n");
 		var output = play.Run("click SOLVE", "screen", "click MY PUZZLES", "click MINE", "wait 3", "screen",
 			(Action)(() => Play.Solve(SWCore.instance.puzzleManager.collections.Last().packs[0].puzzles[0])), "quit");
 		Assert.Contains("MY PUZZLES", output);
@@ -344,6 +345,9 @@ public class JobTests
 		Assert.Contains("BACKGROUND: / STOPPED", output);
 		Assert.Contains("THEME: / NIGHT", output);
 		Assert.True(AudioSystem.instance.isMuted);
+		// A pitched sound waiting on its delay keeps its source from the next one.
+		var waiting = AudioSystem.instance.PlaySound("EraseLetter", 1f, 0f, 0.9f, 1f);
+		Assert.NotSame(waiting, AudioSystem.instance.PlaySound("EraseLetter", 1f, 0f, 0.9f, 1f));
 
 		var restarted = play.Run("click OPTIONS", "screen", "click BACKGROUND", "click RESET DATA", "click RESET ALL DATA?", "click OPTIONS", "screen");
 		Assert.Contains("SOUND IS OFF", restarted);

@@ -45,8 +45,8 @@ public class RulesTests
 		Assert.True(d.dayDatas[100].didSolveC);
 		Assert.Equal(File.ReadAllText(main), File.ReadAllText(alt));
 
-		// A section missing from the file gets its defaults.
-		File.WriteAllText(main, "-----DailyUserData" + Environment.NewLine + "7:4" + Environment.NewLine);
+		// A section missing from the file, or cut short, gets its defaults.
+		File.WriteAllText(main, "-----DailyUserData" + Environment.NewLine + "7:4" + Environment.NewLine + "-----SlideUserData");
 		Load();
 		Assert.Equal((1, true, 0, -1), (g.bgState, g.isAudioOn, s.bestScore1, s.moveIndex));
 		Assert.True(d.dayDatas[7].didSolveC);

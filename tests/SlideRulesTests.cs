@@ -38,7 +38,7 @@ public class SlideRulesTests
 		var q4 = slide.CreateLetterChip(3, 1, Quad(15));      // faces S below, q6 on its left
 		var q5 = slide.CreateLetterChip(0, 2, Quad(15));      // q1 below, q2 diagonal
 		var q6 = slide.CreateLetterChip(2, 1, Quad(4));       // faces T below
-		int shown = slide.showScore;
+		var (shown, scored) = (slide.showScore, slide.score);
 		Spell(slide, (0, 0, "C"), (1, 0, "A"), (2, 0, "T"), (3, 0, "S"));
 		Assert.Equal(1, slide.wordCount);
 		Assert.DoesNotContain(q1, slide.chips);
@@ -48,6 +48,7 @@ public class SlideRulesTests
 		Assert.Equal("~~~~" + "~~~" + Quad(3) + Quad(11) + Quad(1) + "~~" + "~~~~", Board(slide));
 		for (int i = 0; i < 150; i++) Engine.Frame(); // the pop labels reach the score
 		Assert.Equal(shown + 1 + 2 + 3, slide.showScore);
+		Assert.Equal(scored + 3 + 1 + 2 + 3, slide.score); // CATS and the pops, as saved
 
 		// Five letters score 1 + 2 + 3, and containing the bonus word adds 10 (no quad pops here).
 		slide.bonusWord = "RAT";

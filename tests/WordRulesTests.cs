@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
+using UnityEngine;
 using Xunit;
 
 public class WordRulesTests
@@ -56,8 +58,8 @@ public class WordRulesTests
 		Assert.Equal(36, new KnuthSolver().Solve(16, dominoes).Count);
 	}
 
-	[Fact] // Callers' helpers (job 21): JalmenexSolver.Solve, FormatNumber, FormatTime, Commafy, GetNameForInt.
-	public void CallersHelpers()
+	[Fact] // Callers' helpers (job 21): JalmenexSolver.Solve, FormatNumber, FormatTime, Commafy, GetNameForInt, RestrictCurveTime.
+	public async Task CallersHelpers()
 	{
 		// Over three cells, masks 1..6 (6 twice) cover 7 as 1+6, 2+5, 3+4 and 1+2+4, each once.
 		var masks = new List<long> { 1, 2, 3, 4, 5, 6, 6 };
@@ -81,11 +83,20 @@ public class WordRulesTests
 		}
 
 		string Time(long seconds, bool sub = true) { return CommonUtils.FormatTime(seconds * TimeSpan.TicksPerSecond, sub); }
-		Assert.Equal(new[] { "0s", "45s", "60s", "1m 30s", "1m", "27h 46m", "2d 7h" },
-			new[] { Time(-5), Time(45), Time(60), Time(90), Time(90, false), Time(100000), Time(200000) });
+		Assert.Equal(new[] { "0s", "45s", "60s", "1m 30s", "1m", "27h 46m", "2d 7h", "61d 0h" },
+			new[] { Time(-5), Time(45), Time(60), Time(90), Time(90, false), Time(100000), Time(200000), Time(61 * 86400) });
 		Assert.Equal("60m 0s", Time(3600)); // the checks are strict: exactly an hour is still minutes
 
 		Assert.Equal(new[] { "123", "1,234", "123,456", "1,234,567" }, new[] { "123", "1234", "123456", "1234567" }.Select(CommonUtils.Commafy));
 		Assert.Equal(new[] { "zero", "seven", "twenty", "unknown", "unknown" }, new[] { 0, 7, 20, 21, -1 }.Select(CommonUtils.GetNameForInt));
+
+		// The curve's first and last keys are pinned to times 0 and 1; a curve with fewer keys gets them added.
+		var empty = new AnimationCurve();
+		await Task.Run(() => CommonUtils.RestrictCurveTimeAndValue(empty, 2, 3)).WaitAsync(TimeSpan.FromSeconds(5));
+		Assert.Equal(new[] { (0f, 2f), (1f, 3f) }, empty.keys.Select(k => (k.time, k.value)));
+		var one = new AnimationCurve();
+		one.AddKey(0.5f, 7);
+		await Task.Run(() => CommonUtils.RestrictCurveTime(one)).WaitAsync(TimeSpan.FromSeconds(5));
+		Assert.Equal(new[] { (0f, 7f), (1f, 0f) }, one.keys.Select(k => (k.time, k.value)));
 	}
 }

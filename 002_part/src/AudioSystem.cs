@@ -8,6 +8,8 @@ public class AudioSystem : MonoBehaviour {
     public class FXSource {
         public AudioSource audioSource;
         public string resourcePath;
+        // Set while a delayed sound waits to play, so the source isn't handed out again.
+        public bool isWaiting;
     }
 
     /// <summary>
@@ -71,12 +73,13 @@ public class AudioSystem : MonoBehaviour {
 
     // Return an inactive audio source, for basic playback or a more involved sound. Creates a new one if needed.
     FXSource GetNextSource() {
-        // A source counts as free as soon as it stops playing. The pool only grows and is never
-        // trimmed, and a reused source keeps its old settings until PlaySound overwrites them.
+        // A source counts as free when it is neither playing nor waiting to play. The pool only
+        // grows and is never trimmed, and a reused source keeps its old settings until PlaySound
+        // overwrites them.
         var activeAudioSourceCount = allSources.Count;
         for (int i = 0; i < activeAudioSourceCount; i++) {
             var fxSource = allSources[i];
-            if (!fxSource.audioSource.isPlaying) {
+            if (!fxSource.audioSource.isPlaying && !fxSource.isWaiting) {
                 return fxSource;
             }
         }
@@ -111,8 +114,10 @@ public class AudioSystem : MonoBehaviour {
             fxSource.audioSource.panStereo = pan;
             fxSource.audioSource.volume = volume;
             fxSource.audioSource.mute = _isMuted;
+            fxSource.isWaiting = delay > 0.0f;
 
             playCallback = () => {
+                fxSource.isWaiting = false;
                 fxSource.audioSource.Play();
             };
         } else {

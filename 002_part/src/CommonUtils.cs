@@ -286,7 +286,7 @@ public static class CommonUtils {
 	// Keep in mind this only has an effect if you set up the end keys far from the start and end times.
 	public static void RestrictCurveTimeAndValue(AnimationCurve curve, float startValue = 0, float endValue = 1) {
 		while (curve.keys.Length < 2) {
-			curve.AddKey(0, 0);
+			curve.AddKey(curve.keys.Length == 0 ? 0 : curve.keys[0].time + 1, 0);
 		}
 
 		// Lock in start key.
@@ -305,7 +305,7 @@ public static class CommonUtils {
 	// Abide by the curve start time and end time, but value can range anywhere.
 	public static void RestrictCurveTime(AnimationCurve curve) {
 		while (curve.keys.Length < 2) {
-			curve.AddKey(0, 0);
+			curve.AddKey(curve.keys.Length == 0 ? 0 : curve.keys[0].time + 1, 0);
 		}
 
 		// Lock in start key.

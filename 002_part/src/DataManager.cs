@@ -108,9 +108,9 @@ public class DataManager {
 			string dataForManageableData = null;
 			for (int j = 0; j < savedData.Length; j++) {
 				string aSavedData = savedData[j];
-				// Matches by prefix, so no slug may be a prefix of another; if several sections
-				// match, the last one wins.
-				if (aSavedData.Substring(0, manageableData.slug.Length) == manageableData.slug) {
+				// Matches the slug and the newline after it, so a section cut short is skipped; if
+				// several sections match, the last one wins.
+				if (aSavedData.StartsWith(manageableData.slug + Environment.NewLine, StringComparison.Ordinal)) {
 					// Remove slug and the carraige return from the custom data
 					dataForManageableData = aSavedData.Substring(manageableData.slug.Length + Environment.NewLine.Length);
 				}

@@ -9,7 +9,7 @@ using GameCenterExtension;
 /// </summary>
 public class DayData {
   public int absDay = -1;
-  public bool isToday = true;
+  public bool isToday;
   public bool didSolveA;
   public bool didSolveB;
   public bool didSolveC;

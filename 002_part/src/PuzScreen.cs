@@ -248,14 +248,18 @@ public class PuzScreen : MonoBehaviour
 			Destroy (c.gameObject);
 		}
 		wordChips.Clear ();
+		foreach (PuzLetterChip c in letterChips) {
+			Destroy (c.line.gameObject);
+			Destroy (c.gameObject);
+		}
+		letterChips.Clear ();
+		selectedLetterChips.Clear ();
 		wordGroups.Clear ();
 		UpdateWordState ();
 	}
 
 	public void RestartGame()
 	{
-		// RemoveEverything leaves letterChips untouched. New letter chips are added to the list on
-		// every restart.
 		RemoveEverything ();
 
 		CreateGrid ();
@@ -414,7 +418,7 @@ public class PuzScreen : MonoBehaviour
 				// A highlight's index uses the same layout as GetBitIndexForColRow, so only
 				// highlights on cells that are already filled pop.
 				var checkBits = (long)1 << h.index;
-				if ((checkBits & gridBits) > 0) {
+				if ((checkBits & gridBits) != 0) {
 					h.DoPopEffect ();
 				}
 			}

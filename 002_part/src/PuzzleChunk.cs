@@ -32,7 +32,7 @@ public class PuzzleChunk {
         PuzzleWord puzzleWord = puzzleWords[w];
         // The first word whose bits include the cell claims it; later words are ignored for that
         // cell.
-        if ((puzzleWord.bits & mask) > 0) {
+        if ((puzzleWord.bits & mask) != 0) {
           var newChunk = new PuzzleChunk();
           newChunk.word = puzzleWord;
           newChunk.minC = newChunk.maxC = c;
@@ -178,7 +178,7 @@ public class PuzzleData {
     string[] puzzStrs = chunks[0].Split(',');
     var puzzData = new PuzzleData(puzzStrs[0], puzzStrs[1]);
     puzzData.puzzleString = puzzleString;
-    if (chunks.Length > 1) {
+    if (chunks.Length > 2) {
       // If we weren't given a solution, don't bother reading it into a solution
       string[] words = chunks[1].Split('_');
       string[] bitStrs = chunks[2].Split('_');

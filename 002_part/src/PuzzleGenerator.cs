@@ -1005,6 +1005,7 @@ public class PuzzleGenerator : MonoBehaviour
         {
             yield return null;
         }
+        doneEvents[0].Dispose();
 
         MBPrng.PopSeed();
         if (OnGenerationComplete != null)
@@ -1106,6 +1107,10 @@ public class PuzzleGenerator : MonoBehaviour
 
                         yield return null;
                     }
+                    foreach (ManualResetEvent doneEvent in doneEvents)
+                    {
+                        doneEvent.Dispose();
+                    }
 
                     puzzlesMade += puzzlesThisBlock;
                     puzzlesMadeOfThisSize += puzzlesThisBlock;
@@ -1178,6 +1183,7 @@ public class PuzzleGenerator : MonoBehaviour
         {
             yield return null;
         }
+        doneEvents[0].Dispose();
 
         if (OnGenerationComplete != null)
         {

@@ -168,7 +168,7 @@ public class PuzzlePack {
                         set.puzzle.SetDailySolved(set.solvedSolution != null);
                     }
                     else {
-                        set.puzzle.SetDailySolved(false);
+                        puzzles[ii].SetDailySolved(false);
                     }
                 }
             }

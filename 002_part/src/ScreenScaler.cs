@@ -140,10 +140,10 @@ public class ScreenScaler : MonoBehaviour {
 		_screenScale = perspScale * (perspHalfAngle * planeDistance) / _pixelScale;
 		
 		// Each extent depends on perspScale, so it must be computed after perspScale.
-		maxY = camHeight / 2f / perspScale; // screen in world units at perspective of transform
+		maxY = camHeight / 2f / displayScale / perspScale; // screen in world units at perspective of transform
 		minY = -maxY;
 		
-		maxX = camWidth / 2f / perspScale; // screen in world units at perspective of transform
+		maxX = camWidth / 2f / displayScale / perspScale; // screen in world units at perspective of transform
 		minX = -maxX;
 		
 		transform.localScale = _screenScale * Vector3.one;

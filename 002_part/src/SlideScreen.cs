@@ -368,8 +368,8 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         {
             score += 10;
         }
-        // Only Pips mode adds the word score to the running score here. Chain points below are
-        // added to the local score, which is not written back to this.score again.
+        // Only Pips mode adds the word score to the running score here. Each quad popped below
+        // adds its points to the running score too.
         if (this.gameMode == SlideGameMode.Pips)
         {
             this.score += score;
@@ -405,7 +405,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                     // Each quad popped in this submit adds one more point than the last, so pops
                     // one to three give +1, +2, +3. The step is capped at MAX_CHAIN_LENGTH.
                     int popLabelNumber = Mathf.Min(numPipChainLength, MAX_CHAIN_LENGTH);
-                    score += popLabelNumber;
+                    this.score += popLabelNumber;
                     this.ShowPopLabel(chip.transform.localPosition, "+" + popLabelNumber, 0.2f, popLabelNumber);
                 }
 
@@ -460,7 +460,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                         numPipChainLength++;
 
                         int popLabelNumber = Mathf.Min(numPipChainLength, MAX_CHAIN_LENGTH);
-                        score += popLabelNumber;
+                        this.score += popLabelNumber;
                         this.ShowPopLabel(chip.transform.localPosition, "+" + popLabelNumber, 0.05f + chainIndex * 0.15f + 0.2f, popLabelNumber);
                     }
 
@@ -620,7 +620,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                 this.noWordsLabel.color = Theme.current.topWordColor;
                 this.noWordsLabel.text = "NO WORDS";
 
-                if (this.isTutorialOn && !this.hasCompletedTutorial && this.tutorialStepInProgress && !this.isGameOver)
+                if (this.isTutorialOn && !this.hasCompletedTutorial && this.tutorialStepInProgress)
                 {
                     this.tutorialStepInProgress = true;
                     this.tutorialPane.Hide();

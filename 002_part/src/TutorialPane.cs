@@ -115,6 +115,10 @@ public class TutorialPane : MonoBehaviour
 					}
 				});
 		}
+		else if (onHideComplete != null)
+		{
+			onHideComplete();
+		}
 		// isVisible is cleared at once, but the label is emptied only when the slide-out finishes.
 		this.isVisible = false;
 	}

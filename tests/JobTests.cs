@@ -1,4 +1,4 @@
-// One short test a job of shared/JOBS.md, played through the start as a user would.
+// One short test a job, played through the start as a user would.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -9,7 +9,7 @@ using Xunit;
 
 public class JobTests
 {
-	// 1. Boot: theme, collections, letter bags, word data, menu.
+	// Boot: theme, collections, letter bags, word data, menu.
 	[Fact]
 	public void Boot()
 	{
@@ -26,7 +26,7 @@ public class JobTests
 		Assert.True(File.Exists(Path.Combine(play.dataPath, "main.data")));
 	}
 
-	// 2. Main menu: each button opens its screen; QUIT ends the process.
+	// Main menu: each button opens its screen; QUIT ends the process.
 	[Fact]
 	public void MainMenu()
 	{
@@ -55,7 +55,7 @@ public class JobTests
 		Assert.NotEqual(0, game.ExitCode);
 	}
 
-	// 3. Collections: solved counts, the daily collection after two puzzles, a trophy when all are solved.
+	// Collections: solved counts, the daily collection after two puzzles, a trophy when all are solved.
 	[Fact]
 	public void CollectionsScreen()
 	{
@@ -74,7 +74,7 @@ public class JobTests
 		Assert.Contains("MainMenuScreen", Play.Last(after));
 	}
 
-	// 4. Packs: the boss pack stays locked until the other packs are solved.
+	// Packs: the boss pack stays locked until the other packs are solved.
 	[Fact]
 	public void PacksScreenBossLock()
 	{
@@ -91,7 +91,7 @@ public class JobTests
 		Assert.False(Play.Collection(0).needsBossUnlockAnimation);
 	}
 
-	// 5. Puzzles: thumbnails for each puzzle; the boss puzzle stays locked until the others are solved.
+	// Puzzles: thumbnails for each puzzle; the boss puzzle stays locked until the others are solved.
 	[Fact]
 	public void PuzzlesScreenBossLock()
 	{
@@ -107,7 +107,7 @@ public class JobTests
 		Assert.DoesNotContain("(locked)", Play.Last(output));
 	}
 
-	// 6. Solving: letters, check, the solved popup with its trinket, progress saved and shown.
+	// Solving: letters, check, the solved popup with its trinket, progress saved and shown.
 	[Fact]
 	public void SolvePuzzle()
 	{
@@ -125,7 +125,7 @@ public class JobTests
 		Assert.Contains("1 / 36", restarted);
 	}
 
-	// 6. Solving: words from one side only, overlapping words and non-words are refused; a placed
+	// Solving: words from one side only, overlapping words and non-words are refused; a placed
 	// word is removed by a click; X clears the selection.
 	[Fact]
 	public void SolveRefusals()
@@ -147,7 +147,7 @@ public class JobTests
 		Assert.Contains("xButton: \n", screens[3]);
 	}
 
-	// 7. Tutorials: the first puzzle's prompts follow the words placed; the next puzzles show tips.
+	// Tutorials: the first puzzle's prompts follow the words placed; the next puzzles show tips.
 	[Fact]
 	public void Tutorials()
 	{
@@ -164,7 +164,7 @@ public class JobTests
 		Assert.Contains("menu button in the / top right", screens[4]);
 	}
 
-	// 8. Puzzle options: my solution, hints, instructions, video, reset, close.
+	// Puzzle options: my solution, hints, instructions, video, reset, close.
 	[Fact]
 	public void PuzzleOptions()
 	{
@@ -189,7 +189,7 @@ public class JobTests
 		Assert.StartsWith("PuzHelpScreen", screens[5]);
 	}
 
-	// 9. Hints: words masked, revealed one at a time, the hint index saved.
+	// Hints: words masked, revealed one at a time, the hint index saved.
 	[Fact]
 	public void Hints()
 	{
@@ -206,7 +206,7 @@ public class JobTests
 		Assert.Contains("TOO / GOT", again);
 	}
 
-	// 10. Instructions: back returns to the same puzzle.
+	// Instructions: back returns to the same puzzle.
 	[Fact]
 	public void Instructions()
 	{
@@ -218,7 +218,7 @@ public class JobTests
 		Assert.Contains("backButton: GO TO", Play.Last(output));
 	}
 
-	// 11. Daily puzzles: generated for the day, written to the day file, read back; a solved day earns a sun.
+	// Daily puzzles: generated for the day, written to the day file, read back; a solved day earns a sun.
 	[Fact]
 	public void DailyPuzzles()
 	{
@@ -244,7 +244,7 @@ public class JobTests
 		Assert.Contains("DAILY PUZZLES\n(sun)\n1", Play.Last(second));
 	}
 
-	// 12. My Puzzles: .txt packs in the save folder; puzzles without a solution are solved and written
+	// My Puzzles: .txt packs in the save folder; puzzles without a solution are solved and written
 	// back, and progress on them is saved.
 	[Fact]
 	public void MyPuzzles()
@@ -265,7 +265,7 @@ public class JobTests
 		Assert.Contains("buttonOverlay: RED SUN\n(trinketKey)\n", Play.Last(restarted));
 	}
 
-	// 13. Slide: keys and drags slide the board, letters enter, the tutorial follows, a word scores,
+	// Slide: keys and drags slide the board, letters enter, the tutorial follows, a word scores,
 	// the board comes back.
 	[Fact]
 	public void SlideGame()
@@ -306,7 +306,7 @@ public class JobTests
 		return string.Join(",", screen.Split('\n').Where(l => l.Contains("] bg: ")).Select(l => l.Substring(l.IndexOf("bg: "))).OrderBy(l => l));
 	}
 
-	// 14. Slide game over: END GAME opens the popup with the score and best score; a new game restarts.
+	// Slide game over: END GAME opens the popup with the score and best score; a new game restarts.
 	[Fact]
 	public void SlideGameOver()
 	{
@@ -320,7 +320,7 @@ public class JobTests
 		Assert.DoesNotContain("SlideGameOverPopup", Play.Last(output));
 	}
 
-	// 15. Slide options and help: tutorial toggle, instructions and back, close.
+	// Slide options and help: tutorial toggle, instructions and back, close.
 	[Fact]
 	public void SlideOptionsAndHelp()
 	{
@@ -335,7 +335,7 @@ public class JobTests
 		Assert.DoesNotContain("OptionsPopup", screens[2]);
 	}
 
-	// 16. Options: sound, display mode, background, theme, reset data; each choice restored at the next start.
+	// Options: sound, display mode, background, theme, reset data; each choice restored at the next start.
 	[Fact]
 	public void OptionsPopup()
 	{
@@ -359,7 +359,7 @@ public class JobTests
 		Assert.False(File.Exists(Path.Combine(play.dataPath, "main_alt.data")));
 	}
 
-	// 17. Credits: the link buttons open their URLs; the read-me screen and its back button.
+	// Credits: the link buttons open their URLs; the read-me screen and its back button.
 	[Fact]
 	public void CreditsAndReadMe()
 	{
@@ -372,7 +372,7 @@ public class JobTests
 		Assert.StartsWith("== MainMenuScreen", Play.Last(output));
 	}
 
-	// 18. Saving: main.data written soon after a change, main_alt.data kept as a backup and used when main is missing.
+	// Saving: main.data written soon after a change, main_alt.data kept as a backup and used when main is missing.
 	[Fact]
 	public void Saving()
 	{
@@ -385,7 +385,7 @@ public class JobTests
 		Assert.Contains("1 / 36", play.Run("click SOLVE", "screen"));
 	}
 
-	// 19. Keys: Escape closes popups, else acts on the screen, else goes back; Space checks; M mutes.
+	// Keys: Escape closes popups, else acts on the screen, else goes back; Space checks; M mutes.
 	[Fact]
 	public void Keys()
 	{
@@ -401,7 +401,7 @@ public class JobTests
 		Assert.True(AudioSystem.instance.isMuted);
 	}
 
-	// 20. Desktop display: each mode's resolution is restored when the mode changes.
+	// Desktop display: each mode's resolution is restored when the mode changes.
 	[Fact]
 	public void DisplayMode()
 	{

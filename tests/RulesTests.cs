@@ -1,4 +1,4 @@
-// The rules the puzzle jobs rest on (issue 6, second half): saves, solutions, placements, locks, days.
+// The rules the puzzle jobs rest on: saves, solutions, placements, locks, days.
 using System;
 using System.Collections.Generic;
 using System.IO;

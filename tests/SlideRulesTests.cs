@@ -1,4 +1,4 @@
-// The slide game's rules (issue 6): word scoring, quad stripping and chains, the board saved and restored.
+// The slide game's rules: word scoring, quad stripping and chains, the board saved and restored.
 using System.Linq;
 using StandIn;
 using Xunit;

@@ -1,4 +1,4 @@
-// The word lists, the exact-cover solvers and the callers' helpers (issue 6; job 21).
+// The word lists, the exact-cover solvers and the callers' helpers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,7 +58,7 @@ public class WordRulesTests
 		Assert.Equal(36, new KnuthSolver().Solve(16, dominoes).Count);
 	}
 
-	[Fact] // Callers' helpers (job 21): JalmenexSolver.Solve, FormatNumber, FormatTime, Commafy, GetNameForInt, RestrictCurveTime.
+	[Fact] // Callers' helpers: JalmenexSolver.Solve, FormatNumber, FormatTime, Commafy, GetNameForInt, RestrictCurveTime.
 	public async Task CallersHelpers()
 	{
 		// Over three cells, masks 1..6 (6 twice) cover 7 as 1+6, 2+5, 3+4 and 1+2+4, each once.

@@ -44,7 +44,7 @@ public class PuzCollectionSelectScreen : MonoBehaviour {
         List<PuzCollectionItem> items = new List<PuzCollectionItem>();
         for (int j = 0; j < collectionsToShow.Count; j++) {
             PuzzleCollection collection = collectionsToShow[j];
-            PuzCollectionItem puzCollectionItem = (PuzCollectionItem) Instantiate(collectionItemPrefab, itemHolder);
+            PuzCollectionItem puzCollectionItem = Instantiate(collectionItemPrefab, itemHolder);
             puzCollectionItem.gameObject.SetActive(true);
 
             RectTransform item = puzCollectionItem.transform as RectTransform;

@@ -55,7 +55,7 @@ public class PuzPackSelectScreen : MonoBehaviour {
         }
 
         if (collection.isDaily) {
-            PuzSunInfo sunInfo = (PuzSunInfo) Instantiate(sunInfoPrefab, itemHolder);
+            PuzSunInfo sunInfo = Instantiate(sunInfoPrefab, itemHolder);
             sunInfo.gameObject.SetActive(true);
 
             RectTransform item2 = sunInfo.transform as RectTransform;
@@ -69,7 +69,7 @@ public class PuzPackSelectScreen : MonoBehaviour {
 
         for (int j = 0; j < packs.Count; j++) {
             PuzzlePack pack = packs[j];
-            PuzPackItem puzPackItem = (PuzPackItem) Instantiate(packItemPrefab, itemHolder);
+            PuzPackItem puzPackItem = Instantiate(packItemPrefab, itemHolder);
             puzPackItem.gameObject.SetActive(true);
 
             RectTransform item = puzPackItem.transform as RectTransform;

@@ -417,7 +417,7 @@ public class PuzScreen : MonoBehaviour
 			foreach (var h in highlights) {
 				// A highlight's index uses the same layout as GetBitIndexForColRow, so only
 				// highlights on cells that are already filled pop.
-				var checkBits = (long)1 << h.index;
+				var checkBits = 1L << h.index;
 				if ((checkBits & gridBits) != 0) {
 					h.DoPopEffect ();
 				}

@@ -88,8 +88,8 @@ public class PuzSolvedPopup : Popup
 
 		// Builds the share anchor point from the button's world position offset by half the screen
 		// size.
-		float normalizedX = Screen.width * 0.5f + ((RectTransform)shareButton.transform).position.x;
-		float normalizedY = Screen.height * 0.5f - ((RectTransform)shareButton.transform).position.y;
+		float normalizedX = Screen.width * 0.5f + shareButton.transform.position.x;
+		float normalizedY = Screen.height * 0.5f - shareButton.transform.position.y;
 
 		SharingManager.Share("SidewordsPuzzle", "Here's my solution for " + puzScreen.puzzleData.wordLeft + " " + puzScreen.puzzleData.wordTop + " in #Sidewords!", normalizedX, normalizedY, OnShareComplete);
 	}

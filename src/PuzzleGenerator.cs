@@ -369,7 +369,7 @@ public class PuzzleGenerator : MonoBehaviour
             }
         }
 
-        avgLetterPairIndex = (float)totalPairIndex / (float)(wordA.Length * wordB.Length);
+        avgLetterPairIndex = (float)totalPairIndex / (wordA.Length * wordB.Length);
 
         // The average is rounded to an integer string, because the caller uses int.Parse on it.
         string ret = minLetterPairIndex + "_" + maxLetterPairIndex + "_" + avgLetterPairIndex.ToString("0") + "_" + totalPairIndex;
@@ -493,7 +493,7 @@ public class PuzzleGenerator : MonoBehaviour
             }
         }
 
-        avgPairFreq = (float)totalPairFreq / ((float)words[0].Length * (float)words[1].Length);
+        avgPairFreq = (float)totalPairFreq / (words[0].Length * words[1].Length);
 
         string ret = minPairFreq + "_" + maxPairFreq + "_" + avgPairFreq.ToString("0.0");
 
@@ -549,7 +549,7 @@ public class PuzzleGenerator : MonoBehaviour
 
                     for (int j = 0; j < puzzleData.cellCount; ++j)
                     {
-                        if ((curWordAsBits & ((long)1 << j)) != 0)
+                        if ((curWordAsBits & (1L << j)) != 0)
                         {
                             row.Add(true);
                         }

@@ -21,7 +21,7 @@ public class GeneralUserData : ManageableData
 	public bool isAudioOn = true;
 	public bool isHapticsOn = true;
 	public bool isFullScreen = true;
-	public int bgState = 1;
+	public int bgState = (int)bgStates.Animated;
 	
 	public GeneralUserData()
 	{
@@ -35,7 +35,7 @@ public class GeneralUserData : ManageableData
 		this.isAudioOn = true;
 		this.isHapticsOn = true;
 		this.isFullScreen = true;
-		this.bgState = 1;
+		this.bgState = (int)bgStates.Animated;
 		
 		// Theme.current must already exist when defaults are built.
 		userThemeSlug = Theme.current.slug;

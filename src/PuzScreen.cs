@@ -292,7 +292,7 @@ public class PuzScreen : MonoBehaviour
 			var h = Instantiate (highlightLinePrefab, gridHolder);
 			if (chip.isLeftWord) {
 				h.transform.localPosition = chip.transform.localPosition + new Vector3 (TILE_SIZE / 2f - 4f, 0f, 0f);
-				h.transform.localScale = new Vector3 (1f, 1f * puzzleData.cols, 1f);
+				h.transform.localScale = new Vector3 (1f, puzzleData.cols, 1f);
 				h.transform.localRotation = Quaternion.AngleAxis (90f, Vector3.forward);
 			} else {
 				float bonusHeight = 10f;
@@ -300,7 +300,7 @@ public class PuzScreen : MonoBehaviour
 				// of the prefab's height.
 				float marginHeight = bonusHeight / (h.transform as RectTransform).rect.height;
 				h.transform.localPosition = chip.transform.localPosition + new Vector3 (0f, -TILE_SIZE / 2f + 4f + bonusHeight, 0f);
-				h.transform.localScale = new Vector3 (1f, marginHeight + 1f * puzzleData.rows, 1f);
+				h.transform.localScale = new Vector3 (1f, marginHeight + puzzleData.rows, 1f);
 			}
 			h.gameObject.SetActive (false);
 			chip.line = h;

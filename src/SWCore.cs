@@ -92,10 +92,10 @@ public class SWCore : MonoBehaviour {
 		AudioSystem.instance.isMuted = ! generalUserData.isAudioOn;
 		iOSHapticsBinding.isOn = generalUserData.isHapticsOn;
 
-		// bgState 0 hides the background, 1 shows it scrolling, and any other value shows it
+		// Off hides the background, Animated shows it scrolling, and any other value shows it
 		// paused.
-		instance.bgQuad.isPaused = generalUserData.bgState != 1;
-		instance.bgQuad.gameObject.SetActive(generalUserData.bgState != 0);
+		instance.bgQuad.isPaused = generalUserData.bgState != (int)GeneralUserData.bgStates.Animated;
+		instance.bgQuad.gameObject.SetActive(generalUserData.bgState != (int)GeneralUserData.bgStates.Off);
 
 		if (Config.IS_DESKTOP_MODE) {
 			wasFullScreen = Screen.fullScreen;
@@ -277,7 +277,7 @@ public class SWCore : MonoBehaviour {
 		effect.DOFade(0, 0.2f).SetEase(Ease.Linear);
 		// The scale tween to 1 only serves as a timer for destroying the effect, since localScale
 		// is already one.
-		effect.transform.DOScale(Vector3.one * 1.0f, 0.25f).SetEase(Ease.Linear).OnComplete(() => {
+		effect.transform.DOScale(Vector3.one, 0.25f).SetEase(Ease.Linear).OnComplete(() => {
 			Destroy(effect.gameObject);
 		});
 	}

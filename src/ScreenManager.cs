@@ -75,7 +75,7 @@ public class ScreenManager : MonoBehaviour
 		currentScreen.SetActive(true);
 		currentScreen.transform.localScale = Vector3.one;
 		currentScreen.transform.localPosition = new Vector3(inPos, 0, 0);
-		currentScreen.transform.DOLocalMove(new Vector3(0, 0, 0), duration).SetEase(ease);
+		currentScreen.transform.DOLocalMove(Vector3.zero, duration).SetEase(ease);
 		
 		// animate out the old screen
 		if(prevScreen != null)

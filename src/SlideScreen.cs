@@ -491,7 +491,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         {
             this.wordChips[i].cell.chip = null;
             SlideChip l = this.CreateLetterChip(this.wordChips[i].cell.col, this.wordChips[i].cell.row, "BOMB");
-            l.transform.localScale = Vector3.one * 0f;
+            l.transform.localScale = Vector3.zero;
             l.transform.DOScale(Vector3.one, 0.2f).SetDelay(0.15f).SetEase(Ease.OutBack);
         }
 
@@ -850,7 +850,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         popLabel.transform.localScale = Vector3.zero;
         popLabel.transform.SetParent(this.transform);
 
-        popLabel.transform.DOScale(Vector3.one * 1f, 0.8f).OnStart(delegate {
+        popLabel.transform.DOScale(Vector3.one, 0.8f).OnStart(delegate {
             popLabel.transform.localScale = Vector3.one * 0.9f;
             SFXPlayer.Slide_PopScore(level);
             iOSHapticsBinding.HapticsImpactLight();

@@ -32,7 +32,7 @@ public class DailyUserData : ManageableData
 			int value;
 			if (keyValuePair.Length == 2 && int.TryParse(keyValuePair[0], out key) && int.TryParse(keyValuePair[1], out value))
 			{
-				DayData dayData = new DayData(key, int.Parse(keyValuePair[1]));
+				DayData dayData = new DayData(key, value);
 				// A repeated day key keeps the later line.
 				this.dayDatas[key] = dayData;
 			}

@@ -71,7 +71,6 @@ public class JalmenexSolver {
       int numLeaves = 0;
       Queue<Node> queue = new Queue<Node>();
       queue.Enqueue(root.children[1]);
-      int curCount = 0;
       
       while (queue.Count != 0) {
         var curNode = queue.Dequeue();
@@ -152,7 +151,6 @@ public class JalmenexSolver {
   /// </summary>
   public List<List<long>> Solve(long maxBits, List<long> inputs) {
     // Remove duplicates
-    int origNum = inputs.Count;
     inputs = inputs.Distinct().ToList();
 
     // Duplicates are removed first so the same placement cannot appear twice in one solution.

@@ -151,7 +151,6 @@ public class KnuthSolver {
       // Rows are covered left to right and uncovered right to left, so links are restored in the
       // reverse order they were removed.
       for (DLNode r = c.down; (r != c) && !exitNow; r = r.down) {
-        var tmpR = r;
         if (k < solnRows.Count) {
           solnRows[k] = r;
         }
@@ -164,7 +163,6 @@ public class KnuthSolver {
         }
 
         DLSearch(head, k + 1, ref solnRows, ref solutions);
-        r = tmpR;
         c = r.colHeader;
         for (DLNode j = r.left; j != r; j = j.left) {
           UncoverColumn(j.colHeader);

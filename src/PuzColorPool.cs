@@ -20,8 +20,6 @@ public class PuzColorPool
 
 	public void Reset()
 	{
-		var theme = Theme.current;
-
 		// An empty wordColors array would make the modulo below divide by zero.
 		int primeCount = Theme.current.wordColors.Length;
 

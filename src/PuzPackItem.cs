@@ -34,8 +34,6 @@ public class PuzPackItem : MonoBehaviour {
             bg.color = Theme.current.item_UnsolvedColor;
         }
 
-        Vector3 centerPosition = new Vector3(0,0,0);
-
         // The boss puzzle shows a lock until every earlier non-boss puzzle in the pack is solved.
         bool areAllPrevSolved = true;
         // Assumes keys holds at least six entries; slots past the puzzle count are hidden.

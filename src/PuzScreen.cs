@@ -666,7 +666,7 @@ public class PuzScreen : MonoBehaviour
 		// Old fades are killed first, so a quick second warning restarts the timing. Without this,
 		// a pending fade-out would hide the new text.
 		warningLabel.DOKill ();
-		var sequence1 = warningLabel.DOFade (1f, 0.25f).OnComplete (() => {
+		warningLabel.DOFade (1f, 0.25f).OnComplete (() => {
 			warningLabel.DOFade (0f, 0.25f).SetDelay (3f).OnComplete (() => {
 				warningLabel.gameObject.SetActive (false);
 			});

@@ -56,8 +56,6 @@ public class PuzzleSelectItem : MonoBehaviour
 
 		trinketCircle.color = bg.color;
 		
-		Vector3 destScale = new Vector3(0, 0, 0);
-
 		buttonOverlay.OnClick = OnClick;
 
 		// Clears the just-solved flag once the tile has been shown, so it only counts for one

@@ -484,7 +484,6 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
             });
         }
 
-        List<SlideChip> checkChips1 = new List<SlideChip>();
         // Starting at 100 means this loop only runs for a word of more than 100 chips.
         int delayIndex1 = 100;
         for (int i = delayIndex1; i < this.wordChips.Count; i++)

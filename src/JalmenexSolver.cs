@@ -155,7 +155,7 @@ public class JalmenexSolver {
 
     // Duplicates are removed first so the same placement cannot appear twice in one solution.
     int numBits = Convert.ToString(maxBits, 2).Length;
-    InputsTrie it = new InputsTrie(inputs, numBits);
+    InputsTrie trie = new InputsTrie(inputs, numBits);
 
     // Nodes walked in solution
     Stack<InputsTrie.Node> curSolutionNodes = new Stack<InputsTrie.Node>();    
@@ -163,16 +163,16 @@ public class JalmenexSolver {
     List<List<long>> solutions = new List<List<long>>();
 
     long curBoardState = 0;
-    numTrackableInputs = it.CountRightLeaves();
+    numTrackableInputs = trie.CountRightLeaves();
     curLeaf = 0;
 
     // With no input that has bit 0 set, or none without it, the search gives up with no solutions.
-    if (it.root.children[0] == null || it.root.children[1] == null) {
+    if (trie.root.children[0] == null || trie.root.children[1] == null) {
       return solutions;
     }
 
     timer = System.Diagnostics.Stopwatch.StartNew();
-    SearchTrie(it.root, true, curBoardState, maxBits, maxBits, ref curSolutionNodes, ref solutions, shouldExitOnFirstSolution);
+    SearchTrie(trie.root, true, curBoardState, maxBits, maxBits, ref curSolutionNodes, ref solutions, shouldExitOnFirstSolution);
     timer.Stop();
 
     return solutions;

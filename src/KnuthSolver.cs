@@ -44,11 +44,11 @@ public class KnuthSolver {
     curColHeader.right = head;
     head.left = curColHeader;
 
-    foreach (var curBIArr in inputs) {
+    foreach (var input in inputs) {
       DLNode firstNodeInRow = null;
       DLNode prevNode = null;
-      for (int i = 0; i < curBIArr.Count; i++) {
-        bool bit = curBIArr[i];
+      for (int i = 0; i < input.Count; i++) {
+        bool bit = input[i];
         if (bit) {
           DLNode curNode = new DLNode(false, i);
           DLNode curColHeaderNode = dlnodeList[i];

@@ -206,24 +206,24 @@ public class PuzzleData {
     }
     this.fullBits = (long) tmpColBits;
 
-    for (int abc = 0; abc < wordTop.Length; abc++) {
+    for (int topIndex = 0; topIndex < wordTop.Length; topIndex++) {
       var curPattern = 0L;
-      for (int cba = 0; cba < rows; cba++) {
-        // Top letter abc maps to column cols-1-abc, so the first top letter is the column with the
-        // highest bit in each row.
-        long newBit = (1L << (cba * cols + (cols - abc - 1)));
+      for (int row = 0; row < rows; row++) {
+        // Top letter topIndex maps to column cols-1-topIndex, so the first top letter is the column
+        // with the highest bit in each row.
+        long newBit = (1L << (row * cols + (cols - topIndex - 1)));
         curPattern |= newBit;
       }
       bitPatterns.Add(curPattern);
       topBitPatterns.Add(curPattern);
     }
 
-    for (int abc = 0; abc < wordLeft.Length; abc++) {
+    for (int leftIndex = 0; leftIndex < wordLeft.Length; leftIndex++) {
       var curPattern = 0L;
-      for (int cba = 0; cba < cols; cba++) {
-        // Left letter abc maps to row rows-1-abc; with 3 rows, row bits for letter 0 start at
-        // 2*cols.
-        long newBit = (1L << ((rows - abc - 1) * cols + cba));
+      for (int col = 0; col < cols; col++) {
+        // Left letter leftIndex maps to row rows-1-leftIndex; with 3 rows, row bits for letter 0
+        // start at 2*cols.
+        long newBit = (1L << ((rows - leftIndex - 1) * cols + col));
         curPattern |= newBit;
       }
       bitPatterns.Add(curPattern);

@@ -32,12 +32,12 @@ public class PuzzleGeneratorThread
     /// </summary>
     public void ThreadPoolCallback_GeneratePuzzle(System.Object threadContext)
     {
-        int threadIndex = 0;
+        int attemptCount = 0;
         bool puzzleCreated = false;
 
-        while (!puzzleCreated && (PuzzleGenerator.maxAttemptsToFindSuccess < 0 || threadIndex < PuzzleGenerator.maxAttemptsToFindSuccess))
+        while (!puzzleCreated && (PuzzleGenerator.maxAttemptsToFindSuccess < 0 || attemptCount < PuzzleGenerator.maxAttemptsToFindSuccess))
         {
-            threadIndex++;
+            attemptCount++;
 
             PuzzleData puzzleData = PuzzleGenerator.GeneratePuzzle();
             // GeneratePuzzle returns null when no word pair could be picked, so that attempt is
@@ -79,7 +79,7 @@ public class PuzzleGeneratorThread
                 this.leftLen = puzzleData.wordLeft.Length;
                 this.topLen = puzzleData.wordTop.Length;
 
-                threadIndex = 0;
+                attemptCount = 0;
                 MBUtils.Log(this.puzzleSolutionString);
                 puzzleCreated = true;
                 break;

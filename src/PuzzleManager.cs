@@ -57,16 +57,16 @@ public class PuzzleManager
 
                 // Each .txt file becomes one pack titled by its file name, e.g.
                 // ".../mypuzzles/Animals.txt" gives "Animals".
-                string[] fileDirects = CustomPuzzleCollection.GetCustomPackFileNames();
+                string[] filePaths = CustomPuzzleCollection.GetCustomPackFileNames();
                 int packCount = 0;
-                foreach (string fileDirect in fileDirects)
+                foreach (string filePath in filePaths)
                 {
-                    var arr = fileDirect.Split(System.IO.Path.DirectorySeparatorChar);
+                    var arr = filePath.Split(System.IO.Path.DirectorySeparatorChar);
                     // A name with more dots keeps only the part before the first dot, so "a.b.txt"
                     // gives "a".
                     string pTitle = arr.Last().Split('.')[0];
 
-                    string packDataString = System.IO.File.ReadAllText(fileDirect);
+                    string packDataString = System.IO.File.ReadAllText(filePath);
 
                     PuzzlePack pack = new PuzzlePack();
 
@@ -80,11 +80,11 @@ public class PuzzleManager
                     pack.title = pTitle;
 
                     int puzzleCount = 0;
-                    foreach (string pps in puzzleArr)
+                    foreach (string puzzleLine in puzzleArr)
                     {
-                        string[] splits = pps.Split(';'); //get puzzlePiecesByGroup
+                        string[] splits = puzzleLine.Split(';'); //get puzzlePiecesByGroup
 
-                        PuzzleData puzzle = PuzzleData.CreateCustomPuzzleDataFromString(pps);
+                        PuzzleData puzzle = PuzzleData.CreateCustomPuzzleDataFromString(puzzleLine);
                         puzzle.pack = pack; //attach a reference back to the pack for easy access
 
                         pack.puzzles.Add(puzzle);
@@ -134,8 +134,8 @@ public class PuzzleManager
             Resources.UnloadAsset(puzzleDataFile);
 
             // A resource file holds packs separated by "---" lines.
-            string[] packActionArr = puzzleDataString.Split(new string[] { "---" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string packDataString in packActionArr)
+            string[] packDataStrings = puzzleDataString.Split(new string[] { "---" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string packDataString in packDataStrings)
             {
                 PuzzlePack pack = new PuzzlePack();
 
@@ -147,7 +147,7 @@ public class PuzzleManager
 
                 // The first block starts with a "title:Name" line for the collection, followed by
                 // the pack's own title line; the text after the first colon becomes the title.
-                if (packDataString == packActionArr[0])
+                if (packDataString == packDataStrings[0])
                 {
                     collection.title = puzzleArr[0].Split(':')[1];
                     puzzleArr = puzzleArr.Skip(1).ToArray();

@@ -42,46 +42,46 @@ public class WordList {
             wordFile = (TextAsset)Resources.Load("Data/Words/bad-words", typeof(TextAsset));
 
             // Each line keeps only its first field, in upper case.
-            string[] PTs = wordFile.text.Split('\n'); //split by lines
+            string[] badWords = wordFile.text.Split('\n'); //split by lines
             Resources.UnloadAsset(wordFile);
 
-            for (int jj = 0; jj < PTs.Length; jj++) {
-                PTs[jj] = PTs[jj].Split('\r', ' ')[0].ToUpperInvariant();
+            for (int jj = 0; jj < badWords.Length; jj++) {
+                badWords[jj] = badWords[jj].Split('\r', ' ')[0].ToUpperInvariant();
             }
 
             badWordsList = new Dictionary<string, bool>();
-            for (int jj = 0; jj < PTs.Length; jj++) {
-                badWordsList[PTs[jj]] = true;
+            for (int jj = 0; jj < badWords.Length; jj++) {
+                badWordsList[badWords[jj]] = true;
             }
         }
         //load the word list
         wordFile = (TextAsset)Resources.Load("Data/Words/WordList", typeof(TextAsset));
-        string[] puzzleTxts = wordFile.text.Split('\n'); //split by lines
+        string[] wordList = wordFile.text.Split('\n'); //split by lines
         Resources.UnloadAsset(wordFile);
 
-        wordListSize = puzzleTxts.Length;
+        wordListSize = wordList.Length;
         wordListSizes[4] = wordListSize; //not too hacky!
 
         for (int jj = 0; jj < wordListSize; jj++) {
-            puzzleTxts[jj] = puzzleTxts[jj].Split('\r', ' ')[0].ToUpperInvariant();
+            wordList[jj] = wordList[jj].Split('\r', ' ')[0].ToUpperInvariant();
         }
 
         //load the word frequency list
         wordFile = (TextAsset)Resources.Load("Data/Words/WordFreq100K", typeof(TextAsset));
-        string[] puzzleFreqs = wordFile.text.Split('\n'); //split by lines
+        string[] wordFreqs = wordFile.text.Split('\n'); //split by lines
         Resources.UnloadAsset(wordFile);
 
-        freqListSize = puzzleFreqs.Length;
+        freqListSize = wordFreqs.Length;
         wordListSizes[3] = freqListSize; //hacky!
         for (int jj = 0; jj < freqListSize; jj++) {
-            puzzleFreqs[jj] = puzzleFreqs[jj].Split('\r', ' ')[0].ToUpperInvariant();
+            wordFreqs[jj] = wordFreqs[jj].Split('\r', ' ')[0].ToUpperInvariant();
         }
 
         // The trie must exist before ProcessFreqList, which writes ranks into it.
-        BuildWordList(puzzleTxts);
-        puzzleTxts = null;
-        ProcessFreqList(puzzleFreqs);
-        puzzleFreqs = null;
+        BuildWordList(wordList);
+        wordList = null;
+        ProcessFreqList(wordFreqs);
+        wordFreqs = null;
     }
 
     //Build trie with the full word list

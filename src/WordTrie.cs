@@ -49,8 +49,8 @@ public class WordTrie {
     public Node root = new Node();
 
     public WordTrie(string[] wordList) {
-        var wordLength = wordList.Length;
-        for (int jj = 0; jj < wordLength; jj++) {
+        var wordCount = wordList.Length;
+        for (int jj = 0; jj < wordCount; jj++) {
             var word = wordList[jj];
 
             // Long words are left to bigWordsList in WordList.
@@ -115,8 +115,8 @@ public class WordTrie {
     }
 
     public void ProcessFreqList(string[] freqList) {
-        var niceWords = freqList.Length;
-        for (int jj = 0; jj < niceWords; jj++) {
+        var freqCount = freqList.Length;
+        for (int jj = 0; jj < freqCount; jj++) {
             Node nodeToSet = FindWord(freqList[jj]);
             // Only the first, lowest rank is kept for each word.
             if (nodeToSet != null && jj < nodeToSet.wordFreq) //sometimes there are duplicate words with different capitalization

@@ -58,11 +58,11 @@ public class PuzPackSelectScreen : MonoBehaviour {
             PuzSunInfo sunInfo = Instantiate(sunInfoPrefab, itemHolder);
             sunInfo.gameObject.SetActive(true);
 
-            RectTransform item2 = sunInfo.transform as RectTransform;
+            RectTransform item = sunInfo.transform as RectTransform;
             // Slot 3 is the last cell of the 1×4 daily grid and is taken by the sun info; a fourth
             // daily pack would overlap it.
-            item2.transform.localPosition = targetItemPoints[3];
-            item2.SetSize(itemWidth, itemHeight);
+            item.transform.localPosition = targetItemPoints[3];
+            item.SetSize(itemWidth, itemHeight);
 
             sunInfo.Init();
         }
@@ -104,21 +104,21 @@ public class PuzPackSelectScreen : MonoBehaviour {
             }
         }
 
-        foreach (PuzPackItem item3 in items) {
-            item3.titleLabel.fontSizeMax = fontSize;
-            item3.titleLabel.ForceMeshUpdate();
+        foreach (PuzPackItem item in items) {
+            item.titleLabel.fontSizeMax = fontSize;
+            item.titleLabel.ForceMeshUpdate();
         }
 
         if (animateUnlock) {
-            float f = 1f;
-            packLock.Open(f);
+            float delay = 1f;
+            packLock.Open(delay);
 
             // The boss pack grows from half size once the lock has mostly faded, and is moved to
             // the top of the draw order so it shows above the lock.
             bossPackItem.transform.localScale = Vector3.one * 0.5f;
             bossPackItem.transform.DOScale(Vector3.one, 0.3f)
                 .SetEase(Ease.OutBack)
-                .SetDelay(f + 0.4f)
+                .SetDelay(delay + 0.4f)
                 .OnStart(() => {
                     bossPackItem.gameObject.SetActive(true);
                 });

@@ -387,12 +387,12 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         {
             if (chip.chipType == SlideChipType.Pip)
             {
-                int pipsToRemove_NumPipsRemoved = 0;
+                int chipPipsRemoved = 0;
                 bool shouldRemoveTri = this.RemovePipsBecauseOfNearbyChips(
                     chip, 
                     this.wordChips, 
                     0f, 
-                    out pipsToRemove_NumPipsRemoved
+                    out chipPipsRemoved
                 );
 
                 if (shouldRemoveTri)
@@ -409,7 +409,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                     this.ShowPopLabel(chip.transform.localPosition, "+" + popLabelNumber, 0.2f, popLabelNumber);
                 }
 
-                numPipsRemoved += pipsToRemove_NumPipsRemoved;
+                numPipsRemoved += chipPipsRemoved;
             }
             else if (chip.isTappable && chip.chipType == SlideChipType.Number && word.Length >= chip.numberVal)
             {
@@ -444,12 +444,12 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                         continue;
                     }
 
-                    int pipsToRemove_NumPipsRemoved = 0;
+                    int chipPipsRemoved = 0;
                     bool shouldRemoveTri = this.RemovePipsBecauseOfNearbyChips(
                         chip, 
                         checkChips, 
                         chainIndex * 0.15f, 
-                        out pipsToRemove_NumPipsRemoved
+                        out chipPipsRemoved
                     );
 
                     if (shouldRemoveTri)
@@ -464,7 +464,7 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                         this.ShowPopLabel(chip.transform.localPosition, "+" + popLabelNumber, 0.05f + chainIndex * 0.15f + 0.2f, popLabelNumber);
                     }
 
-                    numPipsRemoved += pipsToRemove_NumPipsRemoved;
+                    numPipsRemoved += chipPipsRemoved;
                 }
                 checkChips.Clear();
                 checkChips.AddRange(pipsChipsToRemoveResult);
@@ -476,22 +476,22 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
         // only when the tween completes.
         for (int i = 0; i < pipsToRemove.Count; i++)
         {
-            SlideChip numberChip = pipsToRemove[i];
-            numberChip.cell.chip = null;
-            this.chips.Remove(numberChip);
-            numberChip.transform.DOScale(Vector3.zero, 0.2f).SetDelay(0.1f + pipsToRemoveDelays[i]).SetEase(Ease.InBack).OnComplete(delegate {
-                Destroy(numberChip.gameObject);
+            SlideChip removedChip = pipsToRemove[i];
+            removedChip.cell.chip = null;
+            this.chips.Remove(removedChip);
+            removedChip.transform.DOScale(Vector3.zero, 0.2f).SetDelay(0.1f + pipsToRemoveDelays[i]).SetEase(Ease.InBack).OnComplete(delegate {
+                Destroy(removedChip.gameObject);
             });
         }
 
         // Starting at 100 means this loop only runs for a word of more than 100 chips.
-        int delayIndex1 = 100;
-        for (int i = delayIndex1; i < this.wordChips.Count; i++)
+        int firstBombIndex = 100;
+        for (int i = firstBombIndex; i < this.wordChips.Count; i++)
         {
             this.wordChips[i].cell.chip = null;
-            SlideChip l = this.CreateLetterChip(this.wordChips[i].cell.col, this.wordChips[i].cell.row, "BOMB");
-            l.transform.localScale = Vector3.zero;
-            l.transform.DOScale(Vector3.one, 0.2f).SetDelay(0.15f).SetEase(Ease.OutBack);
+            SlideChip bomb = this.CreateLetterChip(this.wordChips[i].cell.col, this.wordChips[i].cell.row, "BOMB");
+            bomb.transform.localScale = Vector3.zero;
+            bomb.transform.DOScale(Vector3.one, 0.2f).SetDelay(0.15f).SetEase(Ease.OutBack);
         }
 
         for (int i = 0; i < this.wordChips.Count; i++)
@@ -1185,22 +1185,22 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
             List<GameOverCheckCell> curSolution = new List<GameOverCheckCell>();
             string curSolutionStr = string.Empty;
 
-            List<GameOverCheckCell> s = new List<GameOverCheckCell>();
+            List<GameOverCheckCell> stack = new List<GameOverCheckCell>();
             foreach (SlideCell cell in this.cells)
             {
                 if (cell != null && cell.chip != null && cell.chip.chipType == SlideChipType.Letter)
                 {
-                    s.Push(new GameOverCheckCell(cell, 0));
+                    stack.Push(new GameOverCheckCell(cell, 0));
                 }
             }
             int numPopped = 0;
             startTime = Time.realtimeSinceStartup;
-            while (s.Count > 0)
+            while (stack.Count > 0)
             {
                 // Pop takes the top of the list, so the search goes depth-first. The entry's depth
                 // says how many earlier letters stay in the path, so the path and its string are
                 // cut back to that length before this cell is added.
-                GameOverCheckCell curCell = s.Pop();
+                GameOverCheckCell curCell = stack.Pop();
                 numPopped++;
                 totalNumPopped++;
                 int curDepth = curCell.depth;
@@ -1234,14 +1234,14 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                     // The next cell may touch any cell already in the path, including diagonally.
                     // This matches UpdateWordState, where a letter is tappable when it neighbours
                     // any chosen chip, not just the last one.
-                    foreach (GameOverCheckCell depth in curSolution)
+                    foreach (GameOverCheckCell pathCell in curSolution)
                     {
-                        for (int i = depth.cell.row - 1; i <= depth.cell.row + 1; i++)
+                        for (int i = pathCell.cell.row - 1; i <= pathCell.cell.row + 1; i++)
                         {
-                            for (int j = depth.cell.col - 1; j <= depth.cell.col + 1; j++)
+                            for (int j = pathCell.cell.col - 1; j <= pathCell.cell.col + 1; j++)
                             {
                                 SlideCell adjCell = GetCell(j, i);
-                                if (adjCell != null && adjCell.chip != null && adjCell.chip.chipType == SlideChipType.Letter && adjCell != depth.cell)
+                                if (adjCell != null && adjCell.chip != null && adjCell.chip.chipType == SlideChipType.Letter && adjCell != pathCell.cell)
                                 {
                                     int foundIndex = curSolution.FindIndex(delegate (GameOverCheckCell sCell)
                                     {
@@ -1252,13 +1252,13 @@ public class SlideScreen : MonoBehaviour, IInitializePotentialDragHandler, IBegi
                                     // which keeps duplicate branches from growing the stack.
                                     if (foundIndex == -1)
                                     {
-                                        int stackIndex = s.FindIndex(delegate (GameOverCheckCell sCell)
+                                        int stackIndex = stack.FindIndex(delegate (GameOverCheckCell sCell)
                                         {
                                             return sCell.cell == adjCell && sCell.depth == curDepth + 1;
                                         });
                                         if (stackIndex == -1)
                                         {
-                                            s.Push(new GameOverCheckCell(adjCell, curDepth + 1));
+                                            stack.Push(new GameOverCheckCell(adjCell, curDepth + 1));
                                         }
                                     }
                                 }

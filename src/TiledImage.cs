@@ -4,11 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Draws one quad whose UVs repeat the texture at its pixel size instead of stretching it.
 /// </summary>
-[AddComponentMenu("Sidewords/Chip BG", 10)]
+[AddComponentMenu("Sidewords/Tiled Image", 10)]
 [RequireComponent(typeof(CanvasRenderer))]
-/// <summary>
-/// Add this script to the root chip object, example: VowelChip/JustChip1
-/// </summary>
 public class TiledImage : MaskableGraphic 
 {
 	public override Texture mainTexture { get { return texture; } }
